@@ -1,0 +1,127 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: runs the engine stand-in's frame loop from the first scene and reads commands from
+/// standard input, one a line (see README). It does the host's part and holds no game logic.
+/// </summary>
+public static class Program
+{
+    public const float Step = 1f / 30f;
+
+    public static void Main()
+    {
+        Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "dungeon-defence");
+        EngineLoop.Log += Console.WriteLine;
+        Scenes.Register();
+        SceneManager.LoadScene(Scenes.First);
+        EngineLoop.Step(Step);
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            try
+            {
+                if (!Run(words)) break;
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+            }
+        }
+    }
+
+    static bool Run(string[] words)
+    {
+        switch (words[0])
+        {
+            case "quit":
+                return false;
+            case "wait":
+                Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
+                break;
+            case "tap":
+                Input.SetMouseButton(true);
+                EngineLoop.Step(Step);
+                Input.SetMouseButton(false);
+                EngineLoop.Step(Step);
+                break;
+            case "key":
+                Input.SetKey(Enum.Parse<KeyCode>(words[1]));
+                EngineLoop.Step(Step);
+                break;
+            case "click":
+                Click(Page(), words[1], words.Skip(2).ToArray());
+                EngineLoop.Step(Step);
+                break;
+            case "show":
+                foreach (var l in Show(Page())) Console.WriteLine(l);
+                break;
+            default:
+                Console.WriteLine("unknown command: " + words[0]);
+                break;
+        }
+        return true;
+    }
+
+    public static void Wait(float seconds)
+    {
+        for (float t = 0; t < seconds - Step / 2; t += Step) EngineLoop.Step(Step);
+    }
+
+    /// <summary>The page on top: the last active page at the root.</summary>
+    public static UIMgr Page() =>
+        EngineLoop.Roots.Where(r => r.activeInHierarchy).Select(r => r.GetComponent<UIMgr>()).LastOrDefault(p => p != null);
+
+    /// <summary>What a scene's button does: calls METHOD on the page, or on PATH reached through fields and list indexes.</summary>
+    public static object Click(object target, string path, params string[] args)
+    {
+        var parts = path.Split('.');
+        foreach (var part in parts.Take(parts.Length - 1))
+        {
+            var name = part.Split('[')[0];
+            target = Member(target, name);
+            if (part.Contains('['))
+                target = ((IList)target)[int.Parse(part.Split('[', ']')[1])];
+        }
+        var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .First(m => m.Name == parts[^1] && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue));
+        var values = method.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+        return method.Invoke(target, values);
+    }
+
+    static object Member(object target, string name)
+    {
+        for (var t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(target);
+            var p = t.GetProperty(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (p != null) return p.GetValue(target);
+        }
+        throw new MissingMemberException(target.GetType().Name, name);
+    }
+
+    static object Parse(string s, Type t) =>
+        t.IsEnum ? Enum.Parse(t, s) : t == typeof(string) ? s : Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+
+    /// <summary>The screen as text: every active Text with its path and alpha, then the active panels.</summary>
+    public static string[] Show(UIMgr page)
+    {
+        var texts = EngineLoop.Roots.Where(r => r.activeInHierarchy).SelectMany(r => r.transform.GetComponentsInChildren<Text>(false))
+            .Select(t => $"{PathOf(t.transform)} \"{t.text}\" alpha {t.color.a.ToString("0.00", CultureInfo.InvariantCulture)}");
+        var panels = page == null ? Enumerable.Empty<string>() : page.transform.Cast<Transform>()
+            .Where(c => c.gameObject.activeSelf).Select(c => "panel " + PathOf(c));
+        return texts.Concat(panels).ToArray();
+    }
+
+    static string PathOf(Transform t) => t.parent == null ? t.gameObject.name : PathOf(t.parent) + "/" + t.gameObject.name;
+}
