@@ -6,7 +6,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 using Random = UnityEngine.Random;
 
-using CC = C.Collect;
 
 public partial class GC : MonoBehaviour {
 
@@ -402,10 +401,10 @@ public partial class GC : MonoBehaviour {
         GC.fHeroReduceHP -= (isBookRead(CC.BookKey.eChemiBioWeapon1) ? GetBookReadValue(CC.BookKey.eChemiBioWeapon1) : 0)
             + (isBookRead(CC.BookKey.eChemiBioWeapon3) ? GetBookReadValue(CC.BookKey.eChemiBioWeapon3) : 0);
         GC.fHeroReduceAtk -= (isBookRead(CC.BookKey.eChemiBioWeapon2) ? GetBookReadValue(CC.BookKey.eChemiBioWeapon2) : 0)
-            - (isBookRead(CC.BookKey.eChemiBioWeapon4) ? GetBookReadValue(CC.BookKey.eChemiBioWeapon4) : 0);
+            + (isBookRead(CC.BookKey.eChemiBioWeapon4) ? GetBookReadValue(CC.BookKey.eChemiBioWeapon4) : 0);
         GC.nHaveFallenHeroCount = 0;
         GC.nHaveFallenHeroGrades = 0;
-        List<CC.PlayerMonsterData> listPMon = new List<CC.PlayerMonsterData>();
+        List<CC.PlayerMonsterData> listPMon = GetPlayerMonsterList(false);
         for (int i = 0; i < listPMon.Count; ++i)
         {
             if (BData.GetUnit(listPMon[i].sID).eUnitType == CC.UnitType.eHeroFallen)

@@ -1,8 +1,5 @@
-using Sc.ExData;
-using BackEnd;
 using System.Collections;
 using System.Collections.Generic;
-using GuiFx;
 
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 using CC;
 
 public class ScrollItemTortureTool : MonoBehaviour

@@ -673,8 +673,8 @@ public partial class pageDefence : UIMgr
             if (fTime == 1f) break;
             yield return null;
         }
-        ToBigAnimation(textBattleResultMonExp.rectTransform, 1f, 1.1f);
-        ToBigAnimation(textBattleResultRoomExp.rectTransform, 1f, 1.1f);
+        ToBigAnimation(textBattleResultMonExp.rectTransform, 1f, 1.1f, 10f);
+        ToBigAnimation(textBattleResultRoomExp.rectTransform, 1f, 1.1f, 10f);
 
         yield return new WaitForSeconds(0.1f);
 

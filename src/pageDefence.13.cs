@@ -1,14 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Audio;
 using CC;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BestHTTP;
 
-using DarkTonic.MasterAudio;
-using CodeA;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public partial class pageDefence : UIMgr

@@ -4,14 +4,6 @@ using CC;
 using System;
 using UnityEngine.UI;
 using System.Linq;
-using DalnobexLib;
-using UnityEngine.Purchasing;
-using GUIAnimatorFREE;
-using UnityEngine.SocialPlatforms;
-using UnityEngine.Networking;
-using DarkTonic.MasterAudio;
-using Spine;
-using GoogleMobileAds.Api;
 
 public partial class pageDefence : UIMgr
 {
@@ -421,7 +413,7 @@ public partial class pageDefence : UIMgr
         // what gets shown.
         GC.UpgradePlayerAreaRoom(GC.GetPlayerAreaData((long)objSeleItem));
         ShowUpgradeRoom(GC.GetPlayerAreaData((long)objSeleItem));
-        WaitAndSettingUIUnder(0f, 0.25f, 2f, 1);
+        WaitAndSettingUIUnder(0f, 0.25f, 2f, 1, true);
     }
 
     public void InitMonsterSale()

@@ -4,11 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using TalvoVio;
-using Spine;
-using Spine.Unity;
-using AudioNightmare;
-using static CC;
+using CC;
 
 public partial class pageDefence : UIMgr
 {

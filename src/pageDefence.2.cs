@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using UnityEngine.UI;
-using DG.Tweening;
-using BackEnd;
 using System;
-using UnityEngine.Purchasing;
 
 public partial class pageDefence : UIMgr
 {

@@ -199,10 +199,10 @@ public partial class pageDefence : UIMgr
             }
 
             Unit    unit = GoInst.transform.GetComponent<Hero>() as Unit;
-            unit.SetUnit(   sHeroID     : sID,
+            unit.SetUnit(   _sID        : sID,
                             nLevel      : 0,
                             byGrade     : BData.GetUnit(sID).byGrade,
-                            isBossHero  : bBossAlert
+                            _boss       : bBossAlert
                         );
 
             AddGoddessToHero( unit );
@@ -359,7 +359,7 @@ public partial class pageDefence : UIMgr
 
             if( eSkill.Equals(SkillKey.eInvisibility) || eSkill.Equals(SkillKey.eSurvivalInstinct) )
             {
-                if( unit.nowArea != null && unit.nowArea.scRoom != null && unit.nowArea.scRoom.eRoom != DefenceRoom.eNormal )
+                if( unit.nowArea != null && unit.nowArea.scRoom != null && unit.nowArea.scRoom.eRoom != RoomKey.eDarkRoad )
                     OnUnitBattleLeave( unit, unit.nowArea.uAreaUID ); // 은신술을 쓰게되면 그 틴에는 상대의 타겟이 되지 않는가 보다. 그래서 전투에서 나가졌다가 들어오는 과정이 필요.
             }
 

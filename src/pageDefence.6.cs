@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Ralrovo;
 
 
 public partial class pageDefence : UIMgr
@@ -648,7 +647,7 @@ public partial class pageDefence : UIMgr
 			// Uses unscaled time so the title animation keeps running when the game time scale
 			// changes. Clamping ends the loop exactly at 1.
 			fTime = Mathf.Clamp01( fTime + Time.unscaledDeltaTime );
-			fRate = Ralrovo.Easing.Exponential.Out(fTime);
+			fRate = Easing.Exponential.Out(fTime);
 			// The title slides from y -166 up to -76 while the text grows from 0 to full size.
 			rt.anchoredPosition = new Vector2( 0, -166f + ( 90f * fRate ) );
 			txtMenuTitle.transform.localScale = Vector3.one * fRate;

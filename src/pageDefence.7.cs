@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using GUIAnimatorFREE;
 
 public partial class pageDefence : UIMgr {
 
@@ -504,8 +503,8 @@ public partial class pageDefence : UIMgr {
 
         if (GC.CheckMWRebirth(CC.MWRebirthKey.eLilithMWRoomCharm))
         {
-            unit.AddBuff(CC.BuffKey.eCharm);
-            unit.AddBuff(CC.BuffKey.eFocus);
+            unit.AddBuff(CC.BuffKey.eCharm, GC.GetMWRebirthValueToInt(CC.MWRebirthKey.eLilithMWRoomCharm));
+            unit.AddBuff(CC.BuffKey.eFocus, GC.GetMWRebirthValueToInt(CC.MWRebirthKey.eLilithMWRoomCharm));
         }
 
         if (GC.CheckMWRebirth(CC.MWRebirthKey.eElizabethMWRoomVamp))

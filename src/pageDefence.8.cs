@@ -2,9 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using DarkTonic.MasterAudio;
 using UnityEngine.UI;
-using DG.Tweening;
 using CC;
 
 
@@ -91,7 +89,7 @@ public partial class pageDefence : UIMgr
           // their previous marker state.
           list[i].scArea.srBuildChk.color = new Color(0.44705883f, 0, 0);
 
-          if (list[i].eRoom == RoomKind.eNone || BData.GetRoom(list[i].eRoom).eRoomType == RoomType.eShrine)
+          if (list[i].eRoom == RoomKey.eNone || BData.GetRoom(list[i].eRoom).eRoomType == RoomType.eShrine)
             continue;
 
           // Rooms already upgraded hide the marker; the rest show it.

@@ -1137,7 +1137,7 @@ public partial class pageDefence : UIMgr
         // Gold from this relic is added every time a battle reward offer is built.
         if (GC.CheckRelic(RelicKey.eUnknowRelic20) == true)
         {
-            AddGold(GC.GetRelicValue01(RelicKey.eUnknowRelic20));
+            AddGold(GC.GetRelicValue01ToInt(RelicKey.eUnknowRelic20));
         }
     }
 

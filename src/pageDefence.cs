@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using CC;
-using CC.Data;
-using CC.BattleTree;
 using System;
 
 using Random = UnityEngine.Random;
-using GA = GameAnalyticsSDK.GameAnalytics;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public partial class pageDefence : UIMgr {
@@ -254,6 +251,8 @@ public partial class pageDefence : UIMgr {
 
 	[Header("BattleResult")]
 	public RectTransform rtBattleResultPanel;
+	public RectTransform rtBionicPanel;
+	public GameObject goChangeCardAnim;
 	public List<ScrollItemBattleResult> listBattleResultItem;
 
 	bool bBattleRewardEnd = true;

@@ -1,0 +1,14 @@
+namespace CC
+{
+    public enum ActionStoreKey
+    {
+        eNone,
+        eBuildPack,
+        eEgg,
+        eMWCompose,
+        eMonCompose,
+        eMonModi,
+        eMonSale,
+        eRoomModi
+    }
+}

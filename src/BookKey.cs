@@ -1,0 +1,33 @@
+namespace CC
+{
+    public enum BookKey
+    {
+        eNone,
+        eArchitecture,
+        eArtOfWar,
+        eChemiBioWeapon1,
+        eChemiBioWeapon2,
+        eChemiBioWeapon3,
+        eChemiBioWeapon4,
+        eDeadManCity,
+        eDistriRevolution,
+        eGodPromotion1,
+        eGodPromotion2,
+        eGodPromotion3,
+        eGodPromotion4,
+        eGodPromotion5,
+        eGuiltyFeeling,
+        eHatredRevenge1,
+        eHatredRevenge2,
+        eImmortal,
+        eLifeGoliath,
+        eMakingPoison,
+        eManaUnderstan1,
+        eManaUnderstan2,
+        eManaUnderstan3,
+        eMurderWeapon,
+        ePrincipleOfElectricity,
+        eRageKing,
+        eRealization
+    }
+}

@@ -1,0 +1,9 @@
+namespace CC
+{
+    public enum BuffInvoke
+    {
+        eBuff,
+        eHeroImmune,
+        eMonsterDebuff
+    }
+}

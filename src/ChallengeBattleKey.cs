@@ -1,0 +1,11 @@
+namespace CC
+{
+    public enum ChallengeBattleKey
+    {
+        eBreakIllusion,
+        eCareMawang,
+        eChoiceAB,
+        eMetronome,
+        eUnknownFate
+    }
+}

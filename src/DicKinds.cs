@@ -1,0 +1,10 @@
+namespace CC
+{
+    public enum DicKinds
+    {
+        eNone,
+        eEquipment,
+        eMonster,
+        eRoom
+    }
+}

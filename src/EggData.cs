@@ -1,0 +1,12 @@
+namespace CC
+{
+    /// <summary>
+    /// Row of the egg table (BData.GetEgg).
+    /// </summary>
+    public class EggData
+    {
+        public int nID;
+        public string strName;
+        public string strDesc;
+    }
+}

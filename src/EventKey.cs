@@ -1,0 +1,33 @@
+namespace CC
+{
+    public enum EventKey
+    {
+        eNone,
+        eBattle,
+        eStartOptionEnd,
+        eMonsterGate,
+        eWanderingMerchant,
+        eMerchantRevenge,
+        eAncientAltar,
+        eCollapsedTunnel,
+        eMadScientist,
+        eFailedExperiment,
+        eScoutLawrence,
+        eBlacksmith,
+        eArchitect,
+        eAmberMine,
+        eHeroGrave,
+        eHeroGhost,
+        eHotSpring,
+        eRuinedBarracks,
+        eDemonContract,
+        eStartOptionGold,
+        eStartOptionMonster,
+        eStartOptionRelic,
+        eStartOptionTrap,
+        eStartOptionRoom,
+        eStartOptionEquip,
+        eStartOptionAmber,
+        eStartOptionMW
+    }
+}

@@ -1,0 +1,29 @@
+namespace CC
+{
+    public enum GoddessType
+    {
+        eGoddessAbsorb,
+        eGoddessAttack,
+        eGoddessBlock,
+        eGoddessBomb,
+        eGoddessConfuse,
+        eGoddessDeepPoison,
+        eGoddessEvade,
+        eGoddessGiant,
+        eGoddessImmune,
+        eGoddessNoHeal,
+        eGoddessNoSkill,
+        eGoddessPenetrate,
+        eGoddessPoison,
+        eGoddessPowerCostHP,
+        eGoddessRage,
+        eGoddessReflect,
+        eGoddessRegen,
+        eGoddessShield,
+        eGoddessSpeed,
+        eGoddessTrap,
+        eGoddessUndead,
+        eGoddessVulnerableOnDead,
+        eGoddessWeakOnDead
+    }
+}

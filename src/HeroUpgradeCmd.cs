@@ -1,0 +1,13 @@
+namespace CC
+{
+    public enum HeroUpgradeCmd
+    {
+        eUpgHeroBuffByDay,
+        eUpgHeroBuffByHP,
+        eUpgHeroGiveBuff,
+        eUpgHeroImmune,
+        eUpgHeroStatus,
+        eUpgMonBuffByHP,
+        eUpgMonGiveBuff
+    }
+}

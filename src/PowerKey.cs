@@ -1,0 +1,39 @@
+namespace CC
+{
+    public enum PowerKey
+    {
+        eNone,
+        eBatswarm,
+        eBite,
+        eBlindingFlash,
+        eBloodflow,
+        eBloodlord,
+        eBurning,
+        eCharm,
+        eCombust,
+        eCrushingwave,
+        eDarkbolt,
+        eDecay,
+        eDrain,
+        eElectricCharge,
+        eEncourage,
+        eFrostbolt,
+        eHarvest,
+        eIgnite,
+        eLifedeath,
+        eLivingbomb,
+        eLove,
+        eNature,
+        eObey,
+        ePurify,
+        eRagebomb,
+        eScream,
+        eShout,
+        eSpindrift,
+        eSplit,
+        eThunderBranding,
+        eThunderbolt,
+        eTidalwave,
+        eWhip
+    }
+}

@@ -1,0 +1,16 @@
+namespace CC
+{
+    public enum RandomKey
+    {
+        eActionStoreBuildPack,
+        eActionStoreEgg,
+        eBattleReward,
+        eBattleRewardRelicOne,
+        eChangeSkill,
+        eDecadence,
+        eHeroUpgrade,
+        eMonComposeSkill,
+        eMonSpecialModiSkill,
+        eTreasure
+    }
+}

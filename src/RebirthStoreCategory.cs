@@ -1,0 +1,9 @@
+namespace CC
+{
+    public enum RebirthStoreCategory
+    {
+        eForbidden,
+        eMaseog,
+        eSkinPack
+    }
+}

@@ -1,0 +1,11 @@
+namespace CC
+{
+    public enum RoomType
+    {
+        eFight,
+        eFunction,
+        ePower,
+        eShrine,
+        eTrap
+    }
+}

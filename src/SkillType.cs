@@ -1,0 +1,13 @@
+namespace CC
+{
+    public enum SkillType
+    {
+        eAttack,
+        eDamaged,
+        eDead,
+        eDeal,
+        eDungeonVisit,
+        eImmune,
+        eLive
+    }
+}

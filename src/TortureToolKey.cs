@@ -1,0 +1,12 @@
+namespace CC
+{
+    public enum TortureToolKey
+    {
+        eNone,
+        eThumbScrew,
+        eRack,
+        eWaterBoard,
+        eBrandingIron,
+        eIronMaiden
+    }
+}

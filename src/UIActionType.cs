@@ -1,0 +1,36 @@
+namespace CC
+{
+    public enum UIActionType
+    {
+        eNone,
+        eActionCardTree,
+        eActionDealer,
+        eActionEvent,
+        eBattle,
+        eBattleResult,
+        eCardSelector,
+        eCompareAndList,
+        eDarkDealer,
+        eDarkDealerSub,
+        eDungeonSet,
+        eEndBossBattle,
+        eFreeSelectItem,
+        eHeroUpgrade,
+        eMiniMap,
+        eMonsterCompose,
+        eMonsterSale,
+        eMonsterSet,
+        eMonsterSpeicalModi,
+        eMonsterSpeicalModiList,
+        eQuest,
+        eRoomExchange,
+        eRoomSpecialModi,
+        eRoomSpecialModiList,
+        eRoomUpgrade,
+        eStartOption,
+        eTopbarViewCard,
+        eTorture,
+        eUnitSkillChange,
+        eViewCardList
+    }
+}

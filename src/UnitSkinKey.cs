@@ -1,0 +1,17 @@
+namespace CC
+{
+    public enum UnitSkinKey
+    {
+        eNone,
+        eOriTania,
+        eOriEmma,
+        eOriRebecca,
+        eOriFloria,
+        eOriMeriel,
+        eMWIfrit,
+        eMWMino,
+        eMWRich,
+        eMWNymph,
+        eMWMermaid
+    }
+}

@@ -1,0 +1,12 @@
+namespace CC
+{
+    public enum UnitType
+    {
+        eHero,
+        eHeroFallen,
+        eHeroGeneral,
+        eHeroSpecial,
+        eMonGirl,
+        eMonster
+    }
+}
