@@ -27,7 +27,7 @@ public static class BData
     public static Dictionary<TaskKey, ActionData> dictAction = new Dictionary<TaskKey, ActionData>();
     public static Dictionary<ActionStoreKey, ActionStoreData> dictActionStore = new Dictionary<ActionStoreKey, ActionStoreData>();
     public static Dictionary<HeroUpgradeKey, HeroUpgradeCardData> dictHeroUpgrade = new Dictionary<HeroUpgradeKey, HeroUpgradeCardData>();
-    static Dictionary<BookKey, BookData> dictBook = new Dictionary<BookKey, BookData>();
+    public static Dictionary<BookKey, BookData> dictBook = new Dictionary<BookKey, BookData>();
     static Dictionary<EventKey, EventData> dictEvent = new Dictionary<EventKey, EventData>();
     static Dictionary<EventKey, StartOptionData> dictStartOption = new Dictionary<EventKey, StartOptionData>();
     static Dictionary<MawangKey, MawangData> dictMawang = new Dictionary<MawangKey, MawangData>();
@@ -35,6 +35,7 @@ public static class BData
     static Dictionary<TortureToolKey, TortureToolData> dictTortureTool = new Dictionary<TortureToolKey, TortureToolData>();
     static Dictionary<ValueKey, RebirthStoreData> dictRebirthStore = new Dictionary<ValueKey, RebirthStoreData>();
     static Dictionary<ChallengeBattleKey, ChallengeBattleData> dictChallengeBattle = new Dictionary<ChallengeBattleKey, ChallengeBattleData>();
+    public static Dictionary<MWRebirthKey, MWRebirthData> dictMWRebirth = new Dictionary<MWRebirthKey, MWRebirthData>();
     static Dictionary<UnitSkinKey, UnitSkinData> dictUnitSkin = new Dictionary<UnitSkinKey, UnitSkinData>();
     static Dictionary<int, EggData> dictEgg = new Dictionary<int, EggData>();
     static Dictionary<int, DifficultData> dictDifficult = new Dictionary<int, DifficultData>();
@@ -89,6 +90,7 @@ public static class BData
         foreach (RebirthStoreData d in Load<RebirthStoreData>("RebirthStore")) dictRebirthStore.Add(d.eKey, d);
         foreach (ChallengeBattleData d in Load<ChallengeBattleData>("ChallengeBattle")) dictChallengeBattle.Add(d.eKey, d);
         foreach (UnitSkinData d in Load<UnitSkinData>("UnitSkin")) dictUnitSkin.Add(d.eKey, d);
+        foreach (MWRebirthData d in Load<MWRebirthData>("MWRebirth")) dictMWRebirth.Add(d.eKey, d);
         foreach (EggData d in Load<EggData>("Egg")) dictEgg.Add(d.nID, d);
         foreach (DifficultData d in Load<DifficultData>("Difficult")) dictDifficult.Add(d.nLevel, d);
         listBossBattle = Load<BossBattleData>("BossBattle");
@@ -218,6 +220,7 @@ public static class BData
     public static RebirthStoreData GetRebirthStore(ValueKey eKey) { return Get(dictRebirthStore, eKey); }
     public static ChallengeBattleData GetChallengeBattle(ChallengeBattleKey eKey) { return Get(dictChallengeBattle, eKey); }
     public static UnitSkinData GetUnitSkinData(UnitSkinKey eKey) { return Get(dictUnitSkin, eKey); }
+    public static MWRebirthData GetMWRebirth(MWRebirthKey eKey) { return Get(dictMWRebirth, eKey); }
     public static EggData GetEgg(int nID) { return Get(dictEgg, nID); }
     public static DifficultData GetDifficultData(int nLevel) { return Get(dictDifficult, nLevel); }
 
@@ -346,5 +349,39 @@ public static class BData
         List<EquipmentData> list = d.byGrade >= 3 ? listUnlockRareEquip : listUnlockEquipment;
         if (!list.Contains(d))
             list.Add(d);
+    }
+
+    /// <summary>
+    /// Total reads (counted over every read-through, as PlayerBookData.nTotalReadCnt is) at which
+    /// the book is read through once more: its read count for each of the nReadClearCnt done and
+    /// the next. With bRelic the relic eReduceReadCount takes one read off.
+    /// </summary>
+    public static int GetMaxBookReadCnt(BookKey eKey, int nReadClearCnt, bool bRelic)
+    {
+        int nMax = dictBook[eKey].nReadCnt * (nReadClearCnt + 1);
+        if (bRelic && GC.CheckRelic(RelicKey.eReduceReadCount))
+            nMax -= 1;
+        return nMax;
+    }
+
+    /// <summary>
+    /// Adds the player's own unlocks (kept in the save) to the unlock lists, with the equipment
+    /// made from each unlocked monster.
+    /// </summary>
+    public static void RefreshGameData()
+    {
+        if (GC.current.listUnlockUnit != null)
+            foreach (short sID in GC.current.listUnlockUnit)
+                UnlockUnit(dictUnit[sID]);
+        if (GC.current.listUnlockRoom != null)
+            foreach (RoomKey eKey in GC.current.listUnlockRoom)
+                UnlockRoom(dictRoomKind[eKey]);
+
+        foreach (EquipmentData d in dictEquipment.Values)
+        {
+            UnitData unit = d.sID < 1000 ? null : GetUnit((short)(d.sID < 2000 ? d.sID - 1000 : d.sID - 2000 + 20000));
+            if (unit != null && (listUnlockMonster.Contains(unit) || listUnlockModiMonster.Contains(unit)))
+                UnlockEquipment(d);
+        }
     }
 }
