@@ -1,17 +1,43 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Base of every page. Holds what all pages share: the sound, and the faded scene change.
+/// Base of every page. Holds what all pages share: the page stack with its popups, the messages,
+/// the sound and music, and the faded scene change.
 /// </summary>
 public class UIMgr : MonoBehaviour
 {
     static AudioSource audioEffect;
+    static AudioSource audioMusic;
     static Fader fader;
+
+    /// <summary>
+    /// The open pages, bottom first: the scene's page, then each popup opened over it. A page joins
+    /// when it wakes and leaves when it is closed or destroyed.
+    /// </summary>
+    public static List<UIMgr> listPage = new List<UIMgr>();
+
+    /// <summary>The page on top, the one that takes the player's input.</summary>
+    public static UIMgr focused
+    {
+        get
+        {
+            // Pages of a scene that was left without closing them are gone.
+            listPage.RemoveAll(page => page == null);
+            return listPage.Count > 0 ? listPage[listPage.Count - 1] : null;
+        }
+    }
+
+    public Camera _uiCamera;
+
+    // Set for the pages opened through AddPage: the back key closes them.
+    bool bPopup;
 
     protected virtual void Awake()
     {
+        listPage.Add(this);
     }
 
     protected virtual void Start()
@@ -20,6 +46,76 @@ public class UIMgr : MonoBehaviour
 
     protected virtual void Update()
     {
+        if (bPopup && focused == this && Input.GetKeyDown(KeyCode.Escape))
+            OnClickClose();
+    }
+
+    protected virtual void OnDestroy()
+    {
+        listPage.Remove(this);
+    }
+
+    /// <summary>
+    /// Opens the page prefab Pages/strPage over the others and returns it, as the page on top.
+    /// </summary>
+    public static UIMgr AddPage(string strPage)
+    {
+        GameObject go = Object.Instantiate(Resources.Load<GameObject>("Pages/" + strPage));
+        go.name = strPage;
+        UIMgr page = go.GetComponent<UIMgr>();
+        page.bPopup = true;
+        return page;
+    }
+
+    /// <summary>Closes the page on top; the page under it is focused at once.</summary>
+    public static void RemoveTop()
+    {
+        focused.Close();
+    }
+
+    /// <summary>The page's close or back button.</summary>
+    public virtual void OnClickClose()
+    {
+        Close();
+    }
+
+    protected void Close()
+    {
+        listPage.Remove(this);
+        Destroy(gameObject);
+    }
+
+    /// <summary>
+    /// The answer to a question the page asked with SetYesOrNo or GetMsg().SetYesNo under strKey.
+    /// Only a yes comes back; a no just closes the message. A page that asks nothing has nothing
+    /// to answer.
+    /// </summary>
+    public virtual void YesOrNo(string strKey)
+    {
+    }
+
+    /// <summary>Opens the message box over the focused page, which gets its answer.</summary>
+    public static MsgBox GetMsg()
+    {
+        UIMgr page = focused;
+        MsgBox box = (MsgBox)AddPage("MsgBox");
+        box.pageAsk = page;
+        return box;
+    }
+
+    /// <summary>A yes/no question; bDim false leaves the screen behind it undimmed.</summary>
+    public static void SetYesOrNo(string strKey, string strMsg, bool bDim = true)
+    {
+        GetMsg().SetYesNo(strKey, strMsg, bDim);
+    }
+
+    /// <summary>
+    /// A message with an OK button; with bAutoClose it also closes itself after a while. bSound
+    /// false leaves the alert sound to the caller.
+    /// </summary>
+    public static void SetMsg(string strMsg, bool bAutoClose = false, bool bSound = true)
+    {
+        GetMsg().SetMsg(strMsg, bAutoClose, bSound);
     }
 
     /// <summary>The sound and fade objects live across scene changes, made on first use.</summary>
@@ -37,6 +133,42 @@ public class UIMgr : MonoBehaviour
         audioEffect.PlayOneShot(Resources.Load<AudioClip>("Sound/" + strSound));
     }
 
+    /// <summary>The same sound, played fDelay seconds later while the page is open.</summary>
+    public void PlaySoundOneShot(string strSound, float fDelay = 0f)
+    {
+        if (fDelay > 0f)
+            StartCoroutine(WaitAndPlaySound(fDelay, strSound));
+        else
+            PlaySoundOneShot(strSound);
+    }
+
+    IEnumerator WaitAndPlaySound(float fDelay, string strSound)
+    {
+        yield return new WaitForSeconds(fDelay);
+        PlaySoundOneShot(strSound);
+    }
+
+    /// <summary>Starts the looping background music; the track already playing goes on as it is.</summary>
+    public static void PlayMusic(string strBGM)
+    {
+        if (audioMusic == null)
+        {
+            audioMusic = GetShared("Music").AddComponent<AudioSource>();
+            audioMusic.loop = true;
+        }
+        AudioClip clip = Resources.Load<AudioClip>("Music/" + strBGM);
+        if (audioMusic.isPlaying && audioMusic.clip.name == clip.name)
+            return;
+        audioMusic.clip = clip;
+        audioMusic.Play();
+    }
+
+    public static void StopMusic()
+    {
+        if (audioMusic != null)
+            audioMusic.Stop();
+    }
+
     /// <summary>
     /// Fades the screen to the colour over fFadeOut seconds, loads the scene, then fades back in over
     /// fFadeIn seconds.
@@ -50,6 +182,13 @@ public class UIMgr : MonoBehaviour
             fader = go.AddComponent<Fader>();
         }
         fader.StartCoroutine(fader.Fade(strScene, fFadeOut, fFadeIn, color));
+    }
+
+    /// <summary>Waits fWait seconds, then changes to the scene through black.</summary>
+    public IEnumerator WaitAndChangeScene(float fWait, string strScene, float fFadeOut, float fFadeIn)
+    {
+        yield return new WaitForSeconds(fWait);
+        ChangeScene(strScene, fFadeOut, fFadeIn, Color.black);
     }
 
     class Fader : MonoBehaviour

@@ -175,7 +175,7 @@ public partial class pageDefence : UIMgr
             Shutter.single.Fade("InitActionTree", 0.0f, !bShutPlay ? 0 : 1, !bShutPlay ? 0 : 1);
         }
         else
-            UIMgr.obj.SettingUI(UIActionType.eCardSelector, true, string.Empty);
+            this.SettingUI(UIActionType.eCardSelector, true, string.Empty);
         // Reached on both branches, so the current work is cleared even when the card selector
         // reopens.
         this.eNowWork = CardCmd.eNone;
@@ -422,7 +422,7 @@ public partial class pageDefence : UIMgr
         this.PlaySoundOneShot("DropAmuletGemsRingsSounds07_getReward");
         // The dealer selection is cleared, so no item stays selected once the equipment comparison
         // screen opens.
-        this.itemSelectDarkDealerItem = (PlayerItemDataSetter) null;
+        this.itemSelectDarkDealerItem = null;
         this.listSelectDarkDealerItem.Clear();
     }
 

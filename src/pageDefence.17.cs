@@ -31,7 +31,7 @@ public partial class pageDefence : UIMgr
                 // The boss battle cell is left off the minimap.
                 if (eKey == TaskKey.eBossBattle) continue;
 
-                ScrollItemMiniMapCard dataItem = nextMiniMapItem;
+                ScrollItemMiniMap dataItem = nextMiniMapItem;
                 // The flags are: hidden, only in the Unknown Fate challenge and only for rows more
                 // than one past the current one; current cell; and cleared, meaning row at or
                 // before the current one.
