@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -19,10 +20,10 @@ public static class Program
     public static void Main()
     {
         Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "dungeon-defence");
-        EngineLoop.Log += Console.WriteLine;
+        EngineLoop.Log += l => { bSceneChanged |= l.StartsWith("scene "); Console.WriteLine(l); };
         Scenes.Register();
         SceneManager.LoadScene(Scenes.First);
-        EngineLoop.Step(Step);
+        Frame();
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -49,18 +50,15 @@ public static class Program
                 Wait(float.Parse(words[1], CultureInfo.InvariantCulture));
                 break;
             case "tap":
-                Input.SetMouseButton(true);
-                EngineLoop.Step(Step);
-                Input.SetMouseButton(false);
-                EngineLoop.Step(Step);
+                Tap();
                 break;
             case "key":
                 Input.SetKey(Enum.Parse<KeyCode>(words[1]));
-                EngineLoop.Step(Step);
+                Frame();
                 break;
             case "click":
                 Click(Page(), words[1], words.Skip(2).ToArray());
-                EngineLoop.Step(Step);
+                Frame();
                 break;
             case "show":
                 foreach (var l in Show(Page())) Console.WriteLine(l);
@@ -74,12 +72,33 @@ public static class Program
 
     public static void Wait(float seconds)
     {
-        for (float t = 0; t < seconds - Step / 2; t += Step) EngineLoop.Step(Step);
+        for (float t = 0; t < seconds - Step / 2; t += Step) Frame();
     }
 
-    /// <summary>The page on top: the last active page at the root.</summary>
-    public static UIMgr Page() =>
-        EngineLoop.Roots.Where(r => r.activeInHierarchy).Select(r => r.GetComponent<UIMgr>()).LastOrDefault(p => p != null);
+    /// <summary>Mouse button down, then up, one frame each.</summary>
+    public static void Tap()
+    {
+        Input.SetMouseButton(true);
+        Frame();
+        Input.SetMouseButton(false);
+        Frame();
+    }
+
+    /// <summary>The page on top.</summary>
+    public static UIMgr Page() => UIMgr.focused;
+
+    static bool bSceneChanged;
+    static List<UIMgr> listShown = new List<UIMgr>();
+
+    /// <summary>One frame; a page opened over the scene's page during it is printed as a popup.</summary>
+    public static void Frame()
+    {
+        bSceneChanged = false;
+        EngineLoop.Step(Step);
+        foreach (var page in UIMgr.listPage.Where(p => p != null && !listShown.Contains(p)))
+            if (!bSceneChanged) Console.WriteLine("popup " + page.gameObject.name);
+        listShown = UIMgr.listPage.ToList();
+    }
 
     /// <summary>What a scene's button does: calls METHOD on the page, or on PATH reached through fields and list indexes.</summary>
     public static object Click(object target, string path, params string[] args)
@@ -119,7 +138,7 @@ public static class Program
         var texts = EngineLoop.Roots.Where(r => r.activeInHierarchy).SelectMany(r => r.transform.GetComponentsInChildren<Text>(false))
             .Select(t => $"{PathOf(t.transform)} \"{t.text}\" alpha {t.color.a.ToString("0.00", CultureInfo.InvariantCulture)}");
         var panels = page == null ? Enumerable.Empty<string>() : page.transform.Cast<Transform>()
-            .Where(c => c.gameObject.activeSelf).Select(c => "panel " + PathOf(c));
+            .Where(c => c.gameObject.activeSelf && c.GetComponent<Camera>() == null).Select(c => "panel " + PathOf(c));
         return texts.Concat(panels).ToArray();
     }
 

@@ -19,18 +19,12 @@ public sealed class Game
         EngineLoop.Log += log.Add;
         Scenes.Register();
         SceneManager.LoadScene(scene);
-        EngineLoop.Step(Program.Step);
+        Program.Frame();
     }
 
     public void Wait(float seconds) => Program.Wait(seconds);
 
-    public void Tap()
-    {
-        Input.SetMouseButton(true);
-        EngineLoop.Step(Program.Step);
-        Input.SetMouseButton(false);
-        EngineLoop.Step(Program.Step);
-    }
+    public void Tap() => Program.Tap();
 
     public T Page<T>() where T : UIMgr => (T)Program.Page();
 }
