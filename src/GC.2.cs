@@ -37,10 +37,17 @@ public partial class GC : MonoBehaviour {
     }
     public static long uRefSoul { get { return current.uSoul; } }
 
+    /// <summary>
+    /// A new day ends the tortures whose end day it reaches: they wait in dictCompleteTorture.
+    /// </summary>
     public static int nDay
     {
         get { return current.nDay; }
-        set { current.nDay = value; }
+        set
+        {
+            current.nDay = value;
+            CompleteTorture();
+        }
     }
     public static int nRefDay { get { return current.nDay; } }
 
@@ -1449,6 +1456,8 @@ public partial class GC : MonoBehaviour {
     public static void ResetPrisoner()
     {
         current.dictPrisoner.Clear();
+        current.dictTorture.Clear();
+        current.dictCompleteTorture.Clear();
         current.listUseTortureTool.Clear();
         foreach (CC.PlayerMonsterData data in current.dictMonster.Values)
             data.isTorture = false;
@@ -1488,6 +1497,67 @@ public partial class GC : MonoBehaviour {
     public static float GetTortureDmgBonus(CC.TortureToolKey eKey)
     {
         return 0.05f * current.nMWLevel;
+    }
+
+    /// <summary>
+    /// The prisoner, the tool and the monster are held until the end day, the tool's days from
+    /// today.
+    /// </summary>
+    public static void StartTorture(CC.PlayerTortureData data)
+    {
+        data.nEndDay = nRefDay + BData.GetTortureToolData(data.eTortureKey).nDay;
+        current.dictTorture.Add(data.uPrisonerID, data);
+        current.listUseTortureTool.Add(data.eTortureKey);
+        GetPlayerPrisoner(data.uPrisonerID).isTorture = true;
+        GetPlayerMonster(data.uTortureMonsterID).isTorture = true;
+    }
+
+    static void CompleteTorture()
+    {
+        foreach (CC.PlayerTortureData data in new List<CC.PlayerTortureData>(current.dictTorture.Values))
+        {
+            if (data.nEndDay > current.nDay) continue;
+            current.dictTorture.Remove(data.uPrisonerID);
+            current.dictCompleteTorture.Add(data.uPrisonerID, data);
+        }
+    }
+
+    /// <summary>
+    /// Takes a finished torture's result, the one the torture page foretold: when the tool works,
+    /// the prisoner loses its earlier damage and the tool's damage from its mental, and the tool's
+    /// damage adds to the earlier damage. The prisoner, the tool and the monster are free again.
+    /// </summary>
+    public static void EndTorture(CC.PlayerTortureData data)
+    {
+        CC.PlayerPrisonerData prisoner = GetPlayerPrisoner(data.uPrisonerID);
+        int nEffect = BData.GetTortureEffect(prisoner.sID, data.eTortureKey);
+        if (GetExperienceTorture(prisoner.sID, nEffect))
+        {
+            int nDmg = Mathf.RoundToInt(GetTortureDmgValue(data.eTortureKey, nEffect) * (1f + GetTortureDmgBonus(data.eTortureKey)));
+            prisoner.nMental = Mathf.Max(0, prisoner.nMental - (prisoner.nDmgMental + nDmg));
+            prisoner.nDmgMental += nDmg;
+        }
+        prisoner.isTorture = false;
+        GetPlayerMonster(data.uTortureMonsterID).isTorture = false;
+        current.listUseTortureTool.Remove(data.eTortureKey);
+        current.dictCompleteTorture.Remove(data.uPrisonerID);
+    }
+
+    /// <summary>
+    /// The torture the tool is held by, in progress or waiting for its result; null when the tool
+    /// is free.
+    /// </summary>
+    public static CC.PlayerTortureData GetPlayerTorture(CC.TortureToolKey eKey)
+    {
+        foreach (CC.PlayerTortureData data in current.dictTorture.Values)
+        {
+            if (data.eTortureKey == eKey) return data;
+        }
+        foreach (CC.PlayerTortureData data in current.dictCompleteTorture.Values)
+        {
+            if (data.eTortureKey == eKey) return data;
+        }
+        return null;
     }
 
     #endregion

@@ -31,6 +31,9 @@ namespace CC
         public int nNowMinDungeonY;
         public Dictionary<long, PlayerMonsterData> dictMonster = new Dictionary<long, PlayerMonsterData>();
         public Dictionary<long, PlayerPrisonerData> dictPrisoner = new Dictionary<long, PlayerPrisonerData>();
+        // Tortures in progress, and those whose end day has come, waiting for their result; both
+        // keyed by the prisoner's uID.
+        public Dictionary<long, PlayerTortureData> dictTorture = new Dictionary<long, PlayerTortureData>();
         public Dictionary<long, PlayerTortureData> dictCompleteTorture = new Dictionary<long, PlayerTortureData>();
         // Held relics and their count; 0 = switched off (InActiveRelic).
         public Dictionary<RelicKey, int> dictRelic = new Dictionary<RelicKey, int>();
@@ -66,6 +69,7 @@ namespace CC
         public List<RoomKey> listLogRoom = new List<RoomKey>();
         public List<short> listLogEquipment = new List<short>();
         public List<short> listLogHero = new List<short>();
+        // Tools held by a torture, in progress or waiting for its result.
         public List<TortureToolKey> listUseTortureTool = new List<TortureToolKey>();
 
         // ---- What lasts between runs.

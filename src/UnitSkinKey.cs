@@ -12,6 +12,9 @@ namespace CC
         eMWMino,
         eMWRich,
         eMWNymph,
-        eMWMermaid
+        eMWMermaid,
+        eMWLilith,
+        eMWElizabeth,
+        eMWIrea
     }
 }
