@@ -40,6 +40,8 @@ public static class BData
     static Dictionary<int, EggData> dictEgg = new Dictionary<int, EggData>();
     static Dictionary<int, DifficultData> dictDifficult = new Dictionary<int, DifficultData>();
     static List<BossBattleData> listBossBattle = new List<BossBattleData>();
+    // The rebirth store's offers, in the order the store shows them.
+    public static List<RebirthStorePackData> listRebirthStorePack = new List<RebirthStorePackData>();
 
     // Events and start options that no choice leads to: the ones a random draw may open.
     static List<EventData> listRandomEvent = new List<EventData>();
@@ -94,6 +96,7 @@ public static class BData
         foreach (EggData d in Load<EggData>("Egg")) dictEgg.Add(d.nID, d);
         foreach (DifficultData d in Load<DifficultData>("Difficult")) dictDifficult.Add(d.nLevel, d);
         listBossBattle = Load<BossBattleData>("BossBattle");
+        listRebirthStorePack = Load<RebirthStorePackData>("RebirthStorePack");
 
         List<EventKey> listSubDist = new List<EventKey>();
         foreach (EventData d in dictEvent.Values)

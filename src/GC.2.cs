@@ -1534,7 +1534,8 @@ public partial class GC : MonoBehaviour {
         if (GetExperienceTorture(prisoner.sID, nEffect))
         {
             int nDmg = Mathf.RoundToInt(GetTortureDmgValue(data.eTortureKey, nEffect) * (1f + GetTortureDmgBonus(data.eTortureKey)));
-            prisoner.nMental = Mathf.Max(0, prisoner.nMental - (prisoner.nDmgMental + nDmg));
+            int nMental = prisoner.nMental - (prisoner.nDmgMental + nDmg);
+            prisoner.nMental = nMental < 0 ? 0 : nMental;
             prisoner.nDmgMental += nDmg;
         }
         prisoner.isTorture = false;
