@@ -36,6 +36,7 @@ public static class Program
             catch (Exception e)
             {
                 Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+                Console.Error.WriteLine(e.InnerException ?? e);
             }
         }
     }
@@ -132,10 +133,10 @@ public static class Program
     static object Parse(string s, Type t) =>
         t.IsEnum ? Enum.Parse(t, s) : t == typeof(string) ? s : Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
 
-    /// <summary>The screen as text: every active Text with its path and alpha, then the active panels.</summary>
+    /// <summary>The screen as text: every active Text that shows something, with its path and alpha, then the active panels.</summary>
     public static string[] Show(UIMgr page)
     {
-        var texts = EngineLoop.Roots.Where(r => r.activeInHierarchy).SelectMany(r => r.transform.GetComponentsInChildren<Text>(false))
+        var texts = EngineLoop.Roots.Where(r => r.activeInHierarchy).SelectMany(r => r.transform.GetComponentsInChildren<Text>(false)).Where(t => t.text != "")
             .Select(t => $"{PathOf(t.transform)} \"{t.text}\" alpha {t.color.a.ToString("0.00", CultureInfo.InvariantCulture)}");
         var panels = page == null ? Enumerable.Empty<string>() : page.transform.Cast<Transform>()
             .Where(c => c.gameObject.activeSelf && c.GetComponent<Camera>() == null).Select(c => "panel " + PathOf(c));

@@ -1,3 +1,4 @@
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 /// <summary>The game's scenes as the host builds them: each is a list of root components.</summary>
@@ -8,6 +9,21 @@ public static class Scenes
     public static void Register()
     {
         SceneManager.Register("0_Start", typeof(pageStart));
-        SceneManager.Register("1_Title");
+        SceneManager.Register("1_Title", typeof(pageTitle));
+        SceneManager.Register("2_Defence", typeof(pageDefence), typeof(Shutter));
+        SceneManager.sceneLoaded += scene =>
+        {
+            // What the saved scene holds and the wiring cannot tell: the monster pool's template
+            // is a hidden instance of the monster prefab.
+            if (scene.name == "2_Defence")
+            {
+                Unit unit = pageDefence.obj.listMonsterPool[0];
+                GameObject go = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Monster"));
+                go.SetActive(false);
+                go.transform.SetParent(unit.transform.parent, false);
+                Object.Destroy(unit.gameObject);
+                pageDefence.obj.listMonsterPool[0] = go.GetComponent<Monster>();
+            }
+        };
     }
 }

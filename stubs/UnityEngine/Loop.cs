@@ -23,6 +23,13 @@ namespace UnityEngine
         public static event Action<string> Log;
         internal static void Say(string s) => Log?.Invoke(s);
 
+        /// <summary>As in the engine, a script's exception is reported and the frame goes on.</summary>
+        static void Fail(Exception e)
+        {
+            Say("error: " + e.Message);
+            Console.Error.WriteLine(e);
+        }
+
         /// <summary>Clears every object and the time; a new run (or test) starts from nothing.</summary>
         public static void Reset()
         {
@@ -32,7 +39,7 @@ namespace UnityEngine
                 foreach (var c in o.components) c.destroyed = true;
             }
             objects.Clear(); coroutines.Clear(); destroyQueue.Clear(); tweens.Clear();
-            SceneManager.pending = null;
+            SceneManager.Reset();
             Time.Reset();
             Input.EndFrame();
             Resources.cache.Clear();
@@ -124,7 +131,14 @@ namespace UnityEngine
                     m = k.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 messages[(t, message)] = m;
             }
-            m?.Invoke(b, null);
+            try
+            {
+                m?.Invoke(b, null);
+            }
+            catch (TargetInvocationException e)
+            {
+                Fail(e.InnerException);
+            }
         }
 
         internal static void Awaken(Component c)
@@ -201,7 +215,18 @@ namespace UnityEngine
             while (!co.done)
             {
                 var top = co.stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    co.done = true;
+                    Fail(e);
+                    return;
+                }
+                if (!more)
                 {
                     co.stack.Pop();
                     if (co.stack.Count == 0) co.done = true;
@@ -277,7 +302,7 @@ namespace UnityEngine
                 else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>) && IsSceneObject(ft.GetGenericArguments()[0]))
                 {
                     var list = (IList)(value ?? Activator.CreateInstance(ft));
-                    if (list.Count == 0) list.Add(Make(ft.GetGenericArguments()[0], f.Name, c.go, chain));
+                    if (list.Count == 0 && Make(ft.GetGenericArguments()[0], f.Name, c.go, chain) is object e) list.Add(e);
                     f.SetValue(c, list);
                 }
             }
@@ -288,6 +313,9 @@ namespace UnityEngine
             if (t != typeof(GameObject) && !typeof(Transform).IsAssignableFrom(t))
                 foreach (var a in chain)
                     if (t.IsInstanceOfType(a)) return a;
+            // A singleton (a static field of its own type) is made once, in its own scene or prefab.
+            if (t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Any(f => f.FieldType == t))
+                return null;
             var child = new GameObject(name);
             child.transform.SetParent(parent.transform, false);
             if (t == typeof(GameObject)) return child;
@@ -376,12 +404,22 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string name) => pending = name;
         public static Scene GetActiveScene() => active;
 
+        /// <summary>After the scene's objects woke, before their Start.</summary>
+        public static event Action<Scene> sceneLoaded;
+
         internal static void Build(string name)
         {
             active = new Scene { name = name };
             EngineLoop.Say("scene " + name);
             foreach (var t in scenes.TryGetValue(name, out var roots) ? roots : Type.EmptyTypes)
                 EngineLoop.Build(t.Name, new[] { t });
+            sceneLoaded?.Invoke(active);
+        }
+
+        internal static void Reset()
+        {
+            pending = null;
+            sceneLoaded = null;
         }
     }
 }

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using CC;
+
+/// <summary>
+/// The difficulty of the run: its level and exp factor, and the hero upgrades the heroes have
+/// taken so far.
+/// </summary>
+public class PopupDifficult : UIMgr
+{
+    public Text textTitle;
+    public Text textLevel;
+    public Text textExp;
+    public GameObject goHeroUpgrade;
+    public List<ScrollItemHeroUpgrade> listHeroUpgrade;
+
+    public void Init(int nDifficult, bool bHasHeroUpgrade)
+    {
+        textTitle.text = BData.GetStrings(gameObject.name);
+        textLevel.text = "Lv." + nDifficult;
+        textExp.text = "exp x" + GC.GetDifficultExp(nDifficult).ToString("0.##");
+
+        for (int i = 0; i < listHeroUpgrade.Count; i++)
+            listHeroUpgrade[i].gameObject.SetActive(false);
+
+        goHeroUpgrade.SetActive(bHasHeroUpgrade);
+        if (!bHasHeroUpgrade)
+            return;
+
+        // One card for each kind of upgrade, with how many times it was taken.
+        Dictionary<HeroUpgradeKey, int> dictCnt = new Dictionary<HeroUpgradeKey, int>();
+        foreach (PlayerHeroUpgradeData data in GC.current.dictHeroUpgrade.Values)
+        {
+            if (dictCnt.ContainsKey(data.eKey))
+                dictCnt[data.eKey]++;
+            else
+                dictCnt.Add(data.eKey, 1);
+        }
+        foreach (KeyValuePair<HeroUpgradeKey, int> pair in dictCnt)
+            NextHeroUpgrade.InitHeroUpgradeCard(pair.Key, (RectTransform)transform, (RectTransform)transform, pair.Value, false);
+    }
+
+    /// <summary>
+    /// Returns the first hidden card, or clones the first card when all are in use; the list must
+    /// never be empty.
+    /// </summary>
+    ScrollItemHeroUpgrade NextHeroUpgrade
+    {
+        get
+        {
+            for (int i = 0; i < listHeroUpgrade.Count; i++)
+            {
+                if (!listHeroUpgrade[i].gameObject.activeSelf)
+                    return listHeroUpgrade[i];
+            }
+
+            GameObject go = Instantiate(listHeroUpgrade[0].gameObject);
+            go.transform.SetParent(listHeroUpgrade[0].transform.parent, false);
+            ScrollItemHeroUpgrade item = go.GetComponent<ScrollItemHeroUpgrade>();
+            listHeroUpgrade.Add(item);
+            return item;
+        }
+    }
+}

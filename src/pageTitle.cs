@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using CC;
+
+/// <summary>
+/// The title: Continue resumes the saved run; a new run picks a demon lord, then its level, and
+/// starts the run on the defence page.
+/// </summary>
+public class pageTitle : UIMgr
+{
+    public ScrollItemMenu itemContinue;
+    public ScrollItemMenu itemNewGame;
+
+    public GameObject goMawangPanel;
+    public List<ScrollItemMawang> listMawangItem;
+
+    public GameObject goLevelPanel;
+    public List<ScrollItemLvPick> listLvPickItem;
+
+    protected override void Start()
+    {
+        base.Start();
+
+        // The save holds what lasts between runs (unlocks, rebirth levels) as well as the run.
+        SaveManager.PlayerDataLoad();
+
+        itemContinue.Init(BData.GetStrings("TitleContinue"));
+        itemContinue.interactable = SaveManager.isSavedRun;
+        itemNewGame.Init(BData.GetStrings("TitleNewGame"));
+        itemNewGame.interactable = true;
+
+        goMawangPanel.SetActive(false);
+        goLevelPanel.SetActive(false);
+    }
+
+    public void OnClickContinue()
+    {
+        if (!itemContinue.interactable)
+            return;
+
+        UIMgr.PlaySoundOneShot("Menu3D_pageStart");
+        UIMgr.ChangeScene("2_Defence", 1f, 1f, Color.black);
+    }
+
+    /// <summary>Lists every demon lord, locked until its rebirth item is bought.</summary>
+    public void OnClickNewGame()
+    {
+        int nIdx = 0;
+        foreach (MawangKey eKey in Enum.GetValues(typeof(MawangKey)))
+        {
+            MawangData data = BData.GetMawang(eKey);
+            GetItem(listMawangItem, nIdx++).InitItem(eKey, IsLocked(data), data.eSkin);
+        }
+
+        goMawangPanel.SetActive(true);
+    }
+
+    static bool IsLocked(MawangData data)
+    {
+        return data.eUnlock != ValueKey.eNone && !GC.CheckBuyRebirthStoreItem(data.eUnlock);
+    }
+
+    /// <summary>A locked demon lord is refused; an open one lists its levels.</summary>
+    public void SelectMawang(MawangKey eKey)
+    {
+        if (IsLocked(BData.GetMawang(eKey)))
+        {
+            UIMgr.SetMsg(BData.GetStrings("TitleLocked"), true);
+            return;
+        }
+
+        // The level rows read the rebirth level of the demon lord being picked.
+        GC.current.eMawang = eKey;
+
+        for (int i = 0; i < listLvPickItem.Count; i++)
+            listLvPickItem[i].gameObject.SetActive(false);
+
+        for (int nLv = 1; nLv <= GC.GetMawangMaxLevel(eKey); nLv++)
+        {
+            string strTitle = string.Empty;
+            string strDesc = string.Empty;
+            foreach (MWRebirthData perk in BData.dictMWRebirth.Values)
+            {
+                if (perk.eMawang == eKey && perk.nLevel == nLv)
+                {
+                    strTitle = perk.strName;
+                    strDesc = perk.strDesc;
+                }
+            }
+            GetItem(listLvPickItem, nLv - 1).InitPick(nLv, strTitle, strDesc);
+        }
+
+        goMawangPanel.SetActive(false);
+        goLevelPanel.SetActive(true);
+    }
+
+    /// <summary>A darkened level is refused; a lit one starts the run.</summary>
+    public void SelectLevel(int nLv)
+    {
+        if (nLv < 1 || nLv > GC.GetMawangMaxLevel(GC.current.eMawang) || nLv > GC.GetMWRebirthData(GC.current.eMawang).nRebirthLv + 1)
+        {
+            UIMgr.SetMsg(BData.GetStrings("TitleLevelLocked"), true);
+            return;
+        }
+
+        GC.StartNewRun(GC.current.eMawang, nLv);
+        UIMgr.PlaySoundOneShot("Menu3D_pageStart");
+        UIMgr.ChangeScene("2_Defence", 1f, 1f, Color.black);
+    }
+
+    /// <summary>The list's item at nIdx; the first item is the template for the rest.</summary>
+    static T GetItem<T>(List<T> list, int nIdx) where T : MonoBehaviour
+    {
+        while (list.Count <= nIdx)
+        {
+            T item = Instantiate(list[0].gameObject).GetComponent<T>();
+            item.transform.SetParent(list[0].transform.parent, false);
+            list.Add(item);
+        }
+        return list[nIdx];
+    }
+}

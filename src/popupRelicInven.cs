@@ -1,0 +1,82 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using CC;
+
+/// <summary>
+/// The relic inventory (page "PopupRelicInven"): every relic held, a click on one shows its
+/// tooltip.
+/// </summary>
+public class popupRelicInven : UIMgr
+{
+    public static popupRelicInven single;
+
+    public Text textTitle;
+    public List<TopRelicElt> listRelic;
+
+    /// <summary>The popup's own frame, the tooltip's parent.</summary>
+    [HideInInspector]
+    public RectTransform rt;
+
+    public bool isFocusedMain
+    {
+        get { return UIMgr.focused == this; }
+    }
+
+    protected override void Awake()
+    {
+        base.Awake();
+        single = this;
+        rt = (RectTransform)transform;
+    }
+
+    protected override void Start()
+    {
+        base.Start();
+        textTitle.text = BData.GetStrings(gameObject.name);
+
+        for (int i = 0; i < listRelic.Count; i++)
+            listRelic[i].gameObject.SetActive(false);
+
+        foreach (RelicKey eKey in GC.current.dictRelic.Keys)
+        {
+            TopRelicElt elt = NextRelic;
+            elt.popupMain = this;
+            // Shown before SetRelic, since the click state's animation needs an active object.
+            elt.gameObject.SetActive(true);
+            elt.SetRelic(eKey, GC.GetRelicCount(eKey));
+        }
+    }
+
+    /// <summary>
+    /// Returns the first hidden entry, or clones the first entry when all are in use; the list
+    /// must never be empty.
+    /// </summary>
+    TopRelicElt NextRelic
+    {
+        get
+        {
+            for (int i = 0; i < listRelic.Count; i++)
+            {
+                if (!listRelic[i].gameObject.activeSelf)
+                    return listRelic[i];
+            }
+
+            GameObject go = Instantiate(listRelic[0].gameObject);
+            go.transform.SetParent(listRelic[0].transform.parent, false);
+            TopRelicElt elt = go.GetComponent<TopRelicElt>();
+            listRelic.Add(elt);
+            return elt;
+        }
+    }
+
+    /// <summary>Takes the mark off every relic, before the one clicked is marked.</summary>
+    public void resetRelicList()
+    {
+        for (int i = 0; i < listRelic.Count; i++)
+        {
+            if (listRelic[i].gameObject.activeSelf)
+                listRelic[i].isClick = false;
+        }
+    }
+}
