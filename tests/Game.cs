@@ -15,11 +15,27 @@ public sealed class Game
     public Game(string scene)
     {
         EngineLoop.Reset();
+        // A new install: no player data or settings from another test.
+        GC.current = new CC.PlayerData();
+        GC.option = new CC.OptionData();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         EngineLoop.Log += log.Add;
         Scenes.Register();
         SceneManager.LoadScene(scene);
         Program.Frame();
+    }
+
+    /// <summary>A new run started from the title, as the player starts one, on the defence page.</summary>
+    public static Game NewRun(CC.MawangKey eMawang = CC.MawangKey.eMWTest)
+    {
+        var game = new Game("1_Title");
+        var title = game.Page<pageTitle>();
+        game.Wait(0.1f);
+        title.OnClickNewGame();
+        title.SelectMawang(eMawang);
+        title.SelectLevel(1);
+        game.Wait(3f);
+        return game;
     }
 
     public void Wait(float seconds) => Program.Wait(seconds);

@@ -8,14 +8,9 @@ public class TitleTests
     public void ANewRunOpensTheDefencePageOnThreeStartOptions()
     {
         var game = new Game("1_Title");
-        var title = game.Page<pageTitle>();
         game.Wait(0.1f);
-        Assert.False(title.itemContinue.interactable);
-
-        title.OnClickNewGame();
-        title.SelectMawang(MawangKey.eMWTest);
-        title.SelectLevel(1);
-        game.Wait(3f);
+        Assert.False(game.Page<pageTitle>().itemContinue.interactable);
+        game = Game.NewRun();
 
         Assert.Contains("scene 2_Defence", game.log);
         var page = pageDefence.obj;
