@@ -137,7 +137,7 @@ public static class Program
     public static string[] Show(UIMgr page)
     {
         var texts = EngineLoop.Roots.Where(r => r.activeInHierarchy).SelectMany(r => r.transform.GetComponentsInChildren<Text>(false)).Where(t => t.text != "")
-            .Select(t => $"{PathOf(t.transform)} \"{t.text}\" alpha {t.color.a.ToString("0.00", CultureInfo.InvariantCulture)}");
+            .Select(t => $"{PathOf(t.transform)} \"{t.text}\" alpha {t.color.a.ToString("0.00", CultureInfo.InvariantCulture)}{(t.color.r == t.color.g && t.color.g == t.color.b && t.color.r < 1 ? " gray" : "")}");
         var panels = page == null ? Enumerable.Empty<string>() : page.transform.Cast<Transform>()
             .Where(c => c.gameObject.activeSelf && c.GetComponent<Camera>() == null).Select(c => "panel " + PathOf(c));
         return texts.Concat(panels).ToArray();

@@ -12,10 +12,7 @@ public class pageTitle : UIMgr
     public ScrollItemMenu itemContinue;
     public ScrollItemMenu itemNewGame;
 
-    public GameObject goMawangPanel;
     public List<ScrollItemMawang> listMawangItem;
-
-    public GameObject goLevelPanel;
     public List<ScrollItemLvPick> listLvPickItem;
 
     protected override void Start()
@@ -30,8 +27,14 @@ public class pageTitle : UIMgr
         itemNewGame.Init(BData.GetStrings("TitleNewGame"));
         itemNewGame.interactable = true;
 
-        goMawangPanel.SetActive(false);
-        goLevelPanel.SetActive(false);
+        ShowItems(listMawangItem, false);
+        ShowItems(listLvPickItem, false);
+    }
+
+    static void ShowItems<T>(List<T> list, bool bShow) where T : MonoBehaviour
+    {
+        for (int i = 0; i < list.Count; i++)
+            list[i].gameObject.SetActive(bShow);
     }
 
     public void OnClickContinue()
@@ -52,8 +55,6 @@ public class pageTitle : UIMgr
             MawangData data = BData.GetMawang(eKey);
             GetItem(listMawangItem, nIdx++).InitItem(eKey, IsLocked(data), data.eSkin);
         }
-
-        goMawangPanel.SetActive(true);
     }
 
     static bool IsLocked(MawangData data)
@@ -73,8 +74,7 @@ public class pageTitle : UIMgr
         // The level rows read the rebirth level of the demon lord being picked.
         GC.current.eMawang = eKey;
 
-        for (int i = 0; i < listLvPickItem.Count; i++)
-            listLvPickItem[i].gameObject.SetActive(false);
+        ShowItems(listMawangItem, false);
 
         for (int nLv = 1; nLv <= GC.GetMawangMaxLevel(eKey); nLv++)
         {
@@ -90,9 +90,6 @@ public class pageTitle : UIMgr
             }
             GetItem(listLvPickItem, nLv - 1).InitPick(nLv, strTitle, strDesc);
         }
-
-        goMawangPanel.SetActive(false);
-        goLevelPanel.SetActive(true);
     }
 
     /// <summary>A darkened level is refused; a lit one starts the run.</summary>

@@ -34,11 +34,11 @@ public class TitleTests
         title.SelectMawang(MawangKey.eMWTest3);
         var msg = Assert.IsType<MsgBox>(UIMgr.focused);
         Assert.Equal(BData.GetStrings("TitleLocked"), msg.textMsg.text);
-        Assert.False(title.goLevelPanel.activeSelf);
+        Assert.False(title.listLvPickItem[0].gameObject.activeSelf);
         game.Wait(3f);
 
         title.SelectMawang(MawangKey.eMWTest);
-        Assert.True(title.goLevelPanel.activeSelf);
+        Assert.True(title.listLvPickItem[0].gameObject.activeSelf);
         title.SelectLevel(2);
         Assert.IsType<MsgBox>(UIMgr.focused);
         game.Wait(3f);
