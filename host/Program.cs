@@ -19,7 +19,7 @@ public static class Program
 
     public static void Main()
     {
-        Application.persistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "dungeon-defence");
+        Application.persistentDataPath = Path.Combine(AppContext.BaseDirectory, "save");
         EngineLoop.Log += l => { bSceneChanged |= l.StartsWith("scene "); Console.WriteLine(l); };
         Scenes.Register();
         SceneManager.LoadScene(Scenes.First);
