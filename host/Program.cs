@@ -112,8 +112,13 @@ public static class Program
             if (part.Contains('['))
                 target = ((IList)target)[int.Parse(part.Split('[', ']')[1])];
         }
-        var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .First(m => m.Name == parts[^1] && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue));
+        MethodInfo Find(object o) => o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+            .FirstOrDefault(m => m.Name == parts[^1] && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue));
+        // A button on an object calls the method on whichever of its components has it.
+        var go = target as GameObject ?? (target as Component)?.gameObject;
+        if (Find(target) == null && go != null)
+            target = go.GetComponents<Component>().FirstOrDefault(c => Find(c) != null) ?? target;
+        var method = Find(target) ?? throw new MissingMethodException(target.GetType().Name, parts[^1]);
         var values = method.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         return method.Invoke(target, values);
     }

@@ -157,6 +157,38 @@ public class Area : MonoBehaviour
     }
 
     /// <summary>
+    /// The cell tapped. The build, room upgrade and room exchange screens take the area; while
+    /// monsters are placed, the picked monster goes into this cell's room when it has a free slot
+    /// (a placed monster tapped goes back, see Unit.OnMouseUpAsButton).
+    /// </summary>
+    public void OnMouseUpAsButton()
+    {
+        pageDefence page = pageDefence.obj;
+        switch (GC.eDungeonUIType)
+        {
+            case CC.UIActionType.eDungeonSet:
+                page.SetBuildArea(uAreaUID);
+                break;
+            case CC.UIActionType.eRoomUpgrade:
+                page.SelectRoomUpgrade(uAreaUID);
+                break;
+            case CC.UIActionType.eRoomExchange:
+                page.SelectExchangeRoom(uAreaUID);
+                break;
+            case CC.UIActionType.eMonsterSet:
+                List<pageDefence.MonsterDataAddBattleStat> list = page.listUnLocationMonstersAddBattleStat;
+                if (scRoom == null || scRoom.nMaxBatchMonster <= scRoom.nMonsterCntInRoom || page.nSelectBatchMonsterPos >= list.Count)
+                    return;
+                list[page.nSelectBatchMonsterPos].data.uBattleArea = uAreaUID;
+                // The list shrinks by the monster placed, so the pick goes back to the first card.
+                page.nSelectBatchMonsterPos = 0;
+                page.RefreshBatchMonster();
+                page.RefreshBatchMonsterListSort(true);
+                break;
+        }
+    }
+
+    /// <summary>
     /// Places the first monster of the page's unplaced list that is still unplaced into this
     /// cell's room.
     /// </summary>

@@ -4,7 +4,7 @@ namespace CC
 {
     public class EquipmentData
     {
-        // Below 1000 plain equipment, 1000-1999 made from a monster (sID - 1000), from 2000 made from a monster girl (sID - 2000 + 20000).
+        // Below 1000 plain equipment, 1000-1999 made from a monster (sID - 1000), from 2000 made from a fallen hero (sID - 2000 + 20000).
         public short sID;
         public byte byGrade;
         public string strName;

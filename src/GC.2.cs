@@ -238,6 +238,11 @@ public partial class GC : MonoBehaviour {
         }
         AddArea(3, 0, CC.RoomKey.eDarkRoad);
 
+        // The monsters handed on from the last run are the player's again, unplaced; the rooms
+        // wait in listSuccRoom for the build queue (pageDefence.Succession).
+        for (int i = 0; i < current.listSuccMonster.Count; i++)
+            CreateNewPlayerMonster(current.listSuccMonster[i], false);
+
         SetActionTree();
 
         fMana = 0f;
@@ -761,7 +766,7 @@ public partial class GC : MonoBehaviour {
 
     /// <summary>
     /// A new tree for the stage: ten rows of three cards, then the boss battle across the last
-    /// row. The walk starts above row 0.
+    /// row. The walk starts above row 0, and the defence page opens on the tree.
     /// </summary>
     public static void SetActionTree()
     {
@@ -784,6 +789,7 @@ public partial class GC : MonoBehaviour {
         current.nNowTaskTreeX = -1;
         current.nNowTaskTreeY = -1;
         current.arrLastActionPoint = null;
+        eDungeonUIType = CC.UIActionType.eActionCardTree;
     }
 
     public static CC.TaskKey GetTaskCard(int x, int y)
@@ -1167,12 +1173,13 @@ public partial class GC : MonoBehaviour {
     }
 
     /// <summary>
-    /// Local position of the area's cell on the map.
+    /// Local position of the area's cell on the map. Column 0, the entrance, is on the right and
+    /// the columns run left towards the demon lord's room.
     /// </summary>
     public static Vector3 GetPlayerAreaPosition(long uID)
     {
         CC.PlayerAreaData data = GetPlayerAreaData(uID);
-        return new Vector3(data.nGridX * 96f, data.nGridY * 72f, 0f);
+        return new Vector3(-data.nGridX * 96f, data.nGridY * 72f, 0f);
     }
 
     /// <summary>
@@ -1229,7 +1236,7 @@ public partial class GC : MonoBehaviour {
         List<long> list = new List<long>();
         foreach (CC.PlayerAreaData data in current.dictAreaBlueprint.Values)
         {
-            if (data.isUpgradable) list.Add(data.uID);
+            if (data.eRoomID != CC.RoomKey.eNone && !data.isUpgradable) list.Add(data.uID);
         }
         return list;
     }
@@ -1274,14 +1281,14 @@ public partial class GC : MonoBehaviour {
     }
 
     /// <summary>
-    /// Room counts by type: fight, function, trap, shrine.
+    /// Built room counts by type: fight, function, trap, shrine (the demon lord's room is not built).
     /// </summary>
     public static int[] GetRoomCount()
     {
         int[] arr = new int[4];
         foreach (CC.PlayerAreaData data in current.dictAreaBlueprint.Values)
         {
-            if (data.eRoomID == CC.RoomKey.eNone) continue;
+            if (data.eRoomID == CC.RoomKey.eNone || data.eRoomID == CC.RoomKey.eDarkRoad) continue;
             switch (BData.GetRoom(data.eRoomID).eRoomType)
             {
                 case CC.RoomType.eFight: arr[0]++; break;
@@ -1303,7 +1310,8 @@ public partial class GC : MonoBehaviour {
     }
 
     /// <summary>
-    /// A new column of empty areas at the far end; the demon lord's room moves one further.
+    /// A new column of empty areas at the far end; the demon lord's room moves one further. The
+    /// page's dungeon is built again, so the new areas can be built on at once.
     /// </summary>
     public static void PlayerDungeonExpand()
     {
@@ -1312,10 +1320,11 @@ public partial class GC : MonoBehaviour {
         for (int y = current.nNowMinDungeonY; y <= current.nNowMaxDungeonY; ++y)
             AddArea(x, y, CC.RoomKey.eNone);
         darkRoad.nGridX = x + 1;
+        pageDefence.obj.RefreshDungeon();
     }
 
     /// <summary>
-    /// A new row of empty areas above (1) or below (-1).
+    /// A new row of empty areas above (1) or below (-1), shown at once like a new column.
     /// </summary>
     public static void PlayerDungeonExpandVertical(int nDir)
     {
@@ -1323,6 +1332,7 @@ public partial class GC : MonoBehaviour {
         int nWidth = FindDarkRoad().nGridX;
         for (int x = 0; x < nWidth; ++x)
             AddArea(x, y, CC.RoomKey.eNone);
+        pageDefence.obj.RefreshDungeon();
     }
 
     static Dictionary<long, CC.BattleAreaData> dictBattleArea = new Dictionary<long, CC.BattleAreaData>();

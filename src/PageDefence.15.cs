@@ -303,7 +303,7 @@ public partial class pageDefence : UIMgr {
     /// the start position before easing.
     /// </summary>
     IEnumerator ShowBattlePanel(bool bEnable) {
-        float fCurrent = bEnable ? 51 : -51;
+        float fCurrent = bEnable ? 51 : 0;
         float fMove    = bEnable ? -51 : 51;
         float fTime    = 0;
         if (rtBionicPanel.anchoredPosition.x == fCurrent + fMove)

@@ -19,11 +19,13 @@ namespace CC
         }
 
         /// <summary>
-        /// A built room that is not a shrine and not upgraded yet.
+        /// True when the room takes no upgrade any more: it has its upgrade already, or it is a
+        /// shrine or the demon lord's room, which have none. A built room where this is false can
+        /// still be upgraded.
         /// </summary>
         public bool isUpgradable
         {
-            get { return eRoomID != RoomKey.eNone && !bRoomUpgrade && BData.GetRoom(eRoomID).eRoomType != RoomType.eShrine; }
+            get { return bRoomUpgrade || eRoomID == RoomKey.eDarkRoad || BData.GetRoom(eRoomID).eRoomType == RoomType.eShrine; }
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ namespace CC
         public int nLevel;
         public long nNewExp;
         public byte byGrade;
-        public byte nGrade;
         public bool bUpgrade;
         public int nPower;
         public UnitSkinKey eSkinKey;

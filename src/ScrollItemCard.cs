@@ -44,6 +44,12 @@ public class ScrollItemCard : MonoBehaviour
         get { return (RectTransform)transform; }
     }
 
+    /// <summary>The card carries a CanvasGroup, which the page's card animations fade.</summary>
+    void Awake()
+    {
+        
+    }
+
     /// <summary>Setting it swaps the frame to the selected one or back.</summary>
     public bool isClick
     {
@@ -146,7 +152,7 @@ public class ScrollItemCard : MonoBehaviour
     public void InitRoomCardForDic(RoomKey eKey)
     {
         SetCard(CardCmd.eRoomDetail, 1f);
-        ShowRoom(eKey, 0, false);
+        ShowRoom(eKey, 1, false);
         imgExp.fillAmount = 0f;
         textGain.gameObject.SetActive(false);
         gameObject.SetActive(true);
@@ -297,8 +303,8 @@ public class ScrollItemCard : MonoBehaviour
                 UIMgr.PlaySoundOneShot("DropBones01_selectCard");
                 break;
 
-            // The player's own cards for an action: one pick. Rooms and monsters go by uID, and
-            // the demon lord by 0.
+            // The player's own cards for an action: one pick, whose command the select button
+            // then takes. Rooms and monsters go by uID, and the demon lord by 0.
             case CardCmd.eSpAstrologerMon:
             case CardCmd.eRoomUpgradeItem:
             case CardCmd.eRoomChangeItem:
@@ -313,6 +319,9 @@ public class ScrollItemCard : MonoBehaviour
                 isClick = bClick;
                 if (eCmd == CardCmd.eMonEquipmentSet)
                     page.goMWComposeConfirm.SetActive(bClick);
+                // The astrologer's list opens without its select button.
+                else if (eCmd == CardCmd.eSpAstrologerMon)
+                    page.goPlayerCardListSelect.SetActive(bClick);
                 if (!bClick)
                 {
                     page.SetSelectItem(ItemType.eNone, null, true);
@@ -509,7 +518,7 @@ public class ScrollItemCard : MonoBehaviour
         RoomData room = BData.GetRoom(eKey);
         imgCard.sprite = ResourceMgr.GetEtcSprite(eKey.ToString());
         textName.text = room.strName + (bUpgrade ? "+" : string.Empty);
-        textSub.text = "Lv." + (nLevel + 1);
+        textSub.text = "Lv." + nLevel;
         textDesc.text = GC.GetRoomDesc(eKey);
         textStat.text = string.Empty;
         strTooltip = "[Room" + eKey + "]";

@@ -58,14 +58,14 @@ public class ScrollItemDarkStore : MonoBehaviour
         itemCard.isClick = isClick;
         if(isClick == true)
         {
-            // Selecting passes false as the extra argument, deselecting leaves it at its default,
-            // so the page can tell the two cases apart.
+            // Selecting passes false as the extra argument, deselecting true, so the page can tell
+            // the two cases apart.
             pageDefence.obj.SelectDarkDealerItem(this, false);
 
             GC.SetTooltip(itemCard.strTooltip, itemCard.rtTransform, pageDefence.obj.rtTopBoard);
         }
         else
-            pageDefence.obj.SelectDarkDealerItem(this);
+            pageDefence.obj.SelectDarkDealerItem(this, true);
     }
 
     public void OnUnClick()

@@ -178,8 +178,8 @@ public class ScrollPickMgr : MonoBehaviour
 
 		var h = rect.horizontalNormalizedPosition;
 
-		// 오른쪽 끝에 도달하면 Left 이미지를 숨겨줍니다.
-		if (h >= 1f)
+		// 왼쪽 끝에 도달하면 Left 이미지를 숨겨줍니다.
+		if (h <= 0f)
 		{
 			rtLeftPick.gameObject.SetActive(false);
 		}
@@ -190,8 +190,8 @@ public class ScrollPickMgr : MonoBehaviour
 		}
 
 
-		// 왼쪽 끝에 도달하면 Right 이미지를 숨겨줍니다.
-		if (h <= 0f)
+		// 오른쪽 끝에 도달하면 Right 이미지를 숨겨줍니다.
+		if (h >= 1f)
 		{
 			rtRightPick.gameObject.SetActive(false);
 		}

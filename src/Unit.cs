@@ -419,9 +419,7 @@ public class Unit : MonoBehaviour
                 listUnitSkill.AddRange(data.listSkill);
             if (data.listNewEquipment.Count > 0)
             {
-                // Equipment is appended without clearing, so equipment lists persist across
-                // repeated setups of the same object.
-                listUnitEquipment.AddRange(data.listNewEquipment);
+                listUnitEquipment = new List<CC.PlayerEquipmentData>(data.listNewEquipment);
                 for (int i = 0; i < listUnitEquipment.Count; i++)
                     listUnitSkill.AddRange(listUnitEquipment[i].listSkill);
             }
@@ -722,10 +720,10 @@ public class Unit : MonoBehaviour
         if (target.CheckSkill(CC.SkillKey.eThetis))
         {
             if (CheckBuff(CC.BuffKey.eSlow) || CheckBuff(CC.BuffKey.eDaze))
-                result *= 1f - GetSkillValue01(CC.SkillKey.eThetis);
+                result *= 1f - target.GetSkillValue01(CC.SkillKey.eThetis);
         }
         if (target.CheckSkill(CC.SkillKey.eSuparna) && CheckBuff(CC.BuffKey.eBurn))
-            result *= 1f - GetSkillValue01(CC.SkillKey.eSuparna);
+            result *= 1f - target.GetSkillValue01(CC.SkillKey.eSuparna);
         if (CheckSkill(CC.SkillKey.eCleopatra) && target.CheckBuff(CC.BuffKey.eCharm))
             result *= 1f + GetSkillValue01(CC.SkillKey.eCleopatra);
         if (CheckSkill(CC.SkillKey.eBaphomet) && target.CheckBuff(CC.BuffKey.eConfuse))

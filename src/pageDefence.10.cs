@@ -597,8 +597,8 @@ public partial class pageDefence : UIMgr
                 var copy1 = playerMonster1.copy;
                 // Grade is raised to at least 4 and never lowered. Five levels are then given by
                 // adding exactly the exp needed for each level.
-                if (playerMonster1.nGrade < 4)
-                    playerMonster1.nGrade = (byte) 4;
+                if (playerMonster1.byGrade < 4)
+                    playerMonster1.byGrade = (byte) 4;
                 for (int index = 0; index < 5; ++index)
                 {
                     // The needed exp is read before LevelUpPlayerMonster, so it matches the

@@ -223,7 +223,7 @@ public partial class pageDefence : UIMgr
         }
         RefreshDungeon();
         GC.bDungeonSetToMonSet = true;
-        StartCoroutine(ViewBatchRoomMonster());
+        StartCoroutine(ViewBatchRoomMonster(false));
         StartCoroutine(WaitAndAction(1.5f, "NextScene"));
     }
     public void SetHeroUpgradeCard(Unit unit)

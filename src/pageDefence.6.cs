@@ -852,8 +852,7 @@ public partial class pageDefence : UIMgr
 
 	public void GameOver()
     {
-		// Sets the speed to the last index count, not to a value taken from listAttackSpd.
-		fBattleSpeed = listAttackSpd.Count - 1;
+		fBattleSpeed = listAttackSpd[listAttackSpd.Count - 1];
 		PopupGameOver popup = AddPage( "PopupGameOver" ) as PopupGameOver;
 		popup.Init( false );
 	}

@@ -175,10 +175,10 @@ public partial class pageDefence : UIMgr {
 
             // fVal is the progress toward the next level: leftover exp divided by the exp needed
             // at the current level. For example, 30 of 120 gives 0.25.
-            if (dataDungeonUpg.nNewExp > 0 && GC.CalcNeedExpRoom(dataDungeonUpg.eRoomID, nAdditionUpg) > 0)
+            if (dataDungeonUpg.nNewExp > 0 && GC.CalcNeedExpRoom(dataDungeonUpg.eRoomID, dataDungeonUpg.nLevel) > 0)
                 fValUpg = (float)dataDungeonUpg.nNewExp / (float)GC.CalcNeedExpRoom(dataDungeonUpg.eRoomID, dataDungeonUpg.nLevel);
 
-            if (dataDungeonChn.nNewExp > 0 && GC.CalcNeedExpRoom(dataDungeonChn.eRoomID, nAdditionChn) > 0)
+            if (dataDungeonChn.nNewExp > 0 && GC.CalcNeedExpRoom(dataDungeonChn.eRoomID, dataDungeonChn.nLevel) > 0)
                 fValChn = (float)dataDungeonChn.nNewExp / (float)GC.CalcNeedExpRoom(dataDungeonChn.eRoomID, dataDungeonChn.nLevel);
 
             // The cards show the data before leveling, plus the gain and progress, so the preview

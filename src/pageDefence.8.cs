@@ -194,7 +194,7 @@ public partial class pageDefence : UIMgr
         eBattleKind = GC.eBattleType;
         // Battle always uses this fixed camera size.
         this._uiCamera.orthographicSize = 225.0f; 
-        if (GC.GetRandom(0, 1) == 0)
+        if (GC.GetRandom(0, 2) == 0)
           strBGM = "battle03";
         else
           strBGM = "battle04";

@@ -42,6 +42,12 @@ public class pageTitle : UIMgr
         if (!itemContinue.interactable)
             return;
 
+        // A finished day, like a start option taken, is saved before the way back to the tree,
+        // under the type of its last screen; with no card in progress the run goes on from the
+        // tree.
+        if (GC.current.arrLastActionPoint == null)
+            GC.eDungeonUIType = UIActionType.eActionCardTree;
+
         UIMgr.PlaySoundOneShot("Menu3D_pageStart");
         UIMgr.ChangeScene("2_Defence", 1f, 1f, Color.black);
     }

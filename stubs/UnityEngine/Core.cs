@@ -80,6 +80,13 @@ namespace UnityEngine
                 if (t.IsInstanceOfType(c)) return c;
             return null;
         }
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            foreach (var c in components)
+                if (c is T t) list.Add(t);
+            return list.ToArray();
+        }
         public T GetComponentInChildren<T>()
         {
             var list = new List<T>();
