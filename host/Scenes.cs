@@ -23,6 +23,12 @@ public static class Scenes
                 go.transform.SetParent(unit.transform.parent, false);
                 Object.Destroy(unit.gameObject);
                 pageDefence.obj.listMonsterPool[0] = go.GetComponent<Monster>();
+                // The card-change animation's template shows a card image that fades.
+                GameObject goCard = new GameObject("imgCard");
+                goCard.transform.SetParent(pageDefence.obj.goChangeCardAnim.transform, false);
+                goCard.AddComponent<UnityEngine.UI.Image>();
+                goCard.AddComponent<CanvasGroup>();
+                pageDefence.obj.goChangeCardAnim.SetActive(false);
             }
         };
     }

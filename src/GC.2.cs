@@ -51,10 +51,17 @@ public partial class GC : MonoBehaviour {
     }
     public static int nRefDay { get { return current.nDay; } }
 
+    /// <summary>
+    /// A change is flagged to the defence page, which shows the mana again on its next frame.
+    /// </summary>
     public static float fMana
     {
         get { return current.fMana; }
-        set { current.fMana = Mathf.Clamp(value, 0f, nMaxMana); }
+        set
+        {
+            current.fMana = Mathf.Clamp(value, 0f, nMaxMana);
+            if (pageDefence.obj != null) pageDefence.obj.bManaChanged = true;
+        }
     }
     public static int nMaxMana { get; set; } = 10;
 

@@ -47,7 +47,8 @@ public class ScrollItemCard : MonoBehaviour
     /// <summary>The card carries a CanvasGroup, which the page's card animations fade.</summary>
     void Awake()
     {
-        
+        if (GetComponent<CanvasGroup>() == null)
+            gameObject.AddComponent<CanvasGroup>();
     }
 
     /// <summary>Setting it swaps the frame to the selected one or back.</summary>
@@ -327,6 +328,7 @@ public class ScrollItemCard : MonoBehaviour
                     page.SetSelectItem(ItemType.eNone, null, true);
                     return;
                 }
+                page.eCardSelectCmd = eCmd;
                 if (eCmd == CardCmd.eSpAstrologerMon)
                     page.SetSelectItem(ItemType.eUnit, dataMonster);
                 else if (eCmd == CardCmd.eRelicDestroyItem)

@@ -130,6 +130,7 @@ public class UIMgr : MonoBehaviour
     {
         if (audioEffect == null)
             audioEffect = GetShared("SoundEffect").AddComponent<AudioSource>();
+        audioEffect.volume = GC.option.bMute ? 0 : GC.option.fEffectVolume;
         audioEffect.PlayOneShot(Resources.Load<AudioClip>("Sound/" + strSound));
     }
 
@@ -160,6 +161,7 @@ public class UIMgr : MonoBehaviour
         if (audioMusic.isPlaying && audioMusic.clip.name == clip.name)
             return;
         audioMusic.clip = clip;
+        audioMusic.volume = GC.option.bMute ? 0 : GC.option.fBgmVolume;
         audioMusic.Play();
     }
 

@@ -88,7 +88,7 @@ public class DataTests
 
         Assert.Contains(BData.GetUnit(1), BData.listUnlockMonster);
         Assert.DoesNotContain(BData.GetUnit(13), BData.listUnlockMonster);      // locked
-        Assert.DoesNotContain(BData.GetUnit(501), BData.listUnlockMonster);     // a hero
+        Assert.DoesNotContain(BData.GetUnit(10001), BData.listUnlockMonster);   // a hero
         Assert.Contains(BData.GetUnit(23), BData.listUnlockModiMonster);        // has a recipe
         Assert.DoesNotContain(BData.GetUnit(23), BData.listUnlockMonster);
         Assert.Contains(BData.GetEquipment(1023), BData.listUnlockRareEquip);   // made from unit 23

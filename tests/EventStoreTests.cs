@@ -136,7 +136,7 @@ public class EventStoreTests
         float fMax = GC.statMW.fCalcHP;
         Assert.True(page.CalcActionEvent(new[] { "eGainGold,50", "eLoseHP,30", "eHealHP,10", "eGainMaxHP,20", "eGainAtk,3" }));
         Assert.Equal(150, GC.nGold);
-        Assert.Equal(fMax - 20 + 20, (float)GC.current.fMWHP);
+        Assert.Equal(fMax, (float)GC.current.fMWHP);             // -30 +10, and the 20 more max HP healed
         Assert.Equal(fMax + 20, GC.statMW.fCalcHP);
         Assert.Equal(3, GC.current.dictMWStat[BuffKey.eAttack]);
 
@@ -387,7 +387,7 @@ public class EventStoreTests
         Build(RoomKey.eAltar);
         GC.uSoul = 25;
         long m1 = Monster(8), m2 = Monster(1);
-        long p1 = Prisoner(501);
+        long p1 = Prisoner(10001);
         Pick(game, TaskKey.eDarkDealer);
         Assert.Equal(UIActionType.eDarkDealer, GC.eDungeonUIType);
         Assert.Equal(new[] { "Awakening", "Decadence", "Sacrifice" }, page.listDarkDealerActionCard.Where(c => c.gameObject.activeSelf).Select(c => c.textName.text));
@@ -419,7 +419,7 @@ public class EventStoreTests
         page.OnConfirmDarkDealerItem();
         Assert.Equal(10, GC.uSoul);
         Assert.Empty(GC.current.dictPrisoner);
-        Assert.Contains(GC.current.dictMonster.Values, d => d.sID == 10501);
+        Assert.Contains(GC.current.dictMonster.Values, d => d.sID == 20001);
         Assert.Equal(UIActionType.eMonsterSet, GC.eDungeonUIType);
     }
 
@@ -432,16 +432,16 @@ public class EventStoreTests
         {
             GC.uSoul = 50;
             GC.nDay++;                                          // another day, another draw
-            long uID = Prisoner(510);
+            long uID = Prisoner(10010);
             page.OnDecadence(GC.GetPlayerPrisoner(uID));
             PlayerMonsterData mon = GC.GetPlayerMonster(GC.current.uLastUID);
-            Assert.NotEqual((short)10510, mon.sID);
+            Assert.NotEqual((short)20010, mon.sID);
             Assert.InRange(BData.GetUnit(mon.sID).byGrade, 0, 2);
             Assert.Equal(35, GC.uSoul);
             game.Wait(0.1f);
         }
         GC.uSoul = 10;                                          // 15 needed
-        long uLow = Prisoner(510);
+        long uLow = Prisoner(10010);
         page.OnDecadence(GC.GetPlayerPrisoner(uLow));
         Assert.NotNull(GC.GetPlayerPrisoner(uLow));
     }
@@ -452,7 +452,7 @@ public class EventStoreTests
         var game = ToTree();
         Build(RoomKey.eAltar);
         GC.uSoul = 40;                                          // of 50
-        long p1 = Prisoner(501), p2 = Prisoner(505);
+        long p1 = Prisoner(10001), p2 = Prisoner(10005);
         Pick(game, TaskKey.eDarkDealer);
         page.listDarkDealerActionCard[2].OnClick();
         var cards = page.listDarkStoreCard.Where(c => c.gameObject.activeSelf).ToList();
@@ -484,7 +484,7 @@ public class EventStoreTests
         var game = ToTree();
         Build(RoomKey.ePrison);
         long m = Monster(8);
-        long p = Prisoner(505);
+        long p = Prisoner(10005);
         Pick(game, TaskKey.eDungeon);
         page.listCardSelectItem.Select(g => g.GetComponent<ActionCard>()).First(c => c != null && c.eCmd == CardCmd.eTorture).OnClick();
         Assert.Equal(UIActionType.eTorture, GC.eDungeonUIType);

@@ -29,7 +29,7 @@ public class MenuTests
     {
         Game.NewRun();
         var page = pageDefence.obj;
-        GC.CreateNewPlayerPrisoner(501);
+        GC.CreateNewPlayerPrisoner(10001);
 
         page.OnClickDungeonMenu();
         Assert.False(page.goUIActionEvent.activeSelf);

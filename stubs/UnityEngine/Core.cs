@@ -11,7 +11,13 @@ namespace UnityEngine
 {
     public class Object
     {
-        public string name { get; set; }
+        string objName;
+        /// <summary>A component's name is its GameObject's.</summary>
+        public string name
+        {
+            get => this is Component c && c.go != null ? c.go.name : objName;
+            set { if (this is Component c && c.go != null) c.go.name = value; else objName = value; }
+        }
         internal bool destroyed;
 
         static bool IsNull(Object o) => ReferenceEquals(o, null) || o.destroyed;

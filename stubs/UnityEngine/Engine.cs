@@ -233,7 +233,7 @@ namespace UnityEngine
         void Record(AudioClip c)
         {
             played.Add(c.name);
-            if (!mute) EngineLoop.Say((loop ? "music " : "sound ") + c.name);
+            if (!mute && volume > 0) EngineLoop.Say((loop ? "music " : "sound ") + c.name);
         }
     }
 

@@ -334,8 +334,9 @@ namespace UnityEngine
             copy.name = original.name + "(Clone)";
             foreach (var pair in map)
                 if (pair.Value is Component c && !(c is Transform))
-                    foreach (var f in SerializedFields(c.GetType()))
-                        f.SetValue(c, Remap(f.GetValue(pair.Key), map));
+                    foreach (var f in c.GetType().Namespace?.StartsWith("UnityEngine") == true ? EngineFields(c.GetType()) : SerializedFields(c.GetType()))
+                        if (Copied(f.FieldType))
+                            f.SetValue(c, Remap(f.GetValue(pair.Key), map));
             building--;
             Activate(copy);
             return copy;
@@ -361,6 +362,22 @@ namespace UnityEngine
             foreach (var child in src.transform.children)
                 CopyTree(child.go, go.transform, map);
             return go;
+        }
+
+        /// <summary>An engine component's own state: text, colour, sprite and the rest.</summary>
+        static IEnumerable<FieldInfo> EngineFields(Type t)
+        {
+            for (var k = t; k != typeof(Behaviour) && k != typeof(Component); k = k.BaseType)
+                foreach (var f in k.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsInitOnly) yield return f;
+        }
+
+        /// <summary>What the engine serializes and so copies: plain values, objects, and arrays and lists of them; a dictionary is not.</summary>
+        static bool Copied(Type t)
+        {
+            if (t.IsArray) return Copied(t.GetElementType());
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Copied(t.GetGenericArguments()[0]);
+            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsSerializable && !t.IsGenericType;
         }
 
         static object Remap(object v, Dictionary<Object, Object> map)
