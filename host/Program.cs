@@ -110,7 +110,12 @@ public static class Program
             var name = part.Split('[')[0];
             target = Member(target, name);
             if (part.Contains('['))
-                target = ((IList)target)[int.Parse(part.Split('[', ']')[1])];
+            {
+                string strIdx = part.Split('[', ']')[1];
+                target = target is IDictionary dict
+                    ? dict[Parse(strIdx, dict.GetType().GetGenericArguments()[0])]
+                    : ((IList)target)[int.Parse(strIdx)];
+            }
         }
         MethodInfo Find(object o) => o.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == parts[^1] && m.GetParameters().Length >= args.Length && m.GetParameters().Skip(args.Length).All(p => p.HasDefaultValue));
