@@ -29,6 +29,9 @@ public static class Scenes
                 goCard.AddComponent<UnityEngine.UI.Image>();
                 goCard.AddComponent<CanvasGroup>();
                 pageDefence.obj.goChangeCardAnim.SetActive(false);
+                // The heroes come in from beyond the entrance column (column 0, at x 0).
+                foreach (Transform tr in new[] { pageDefence.obj.trYM, pageDefence.obj.trYT, pageDefence.obj.trYB })
+                    tr.position = new Vector3(144, 0);
             }
         };
     }
