@@ -256,6 +256,8 @@ public partial class GC : MonoBehaviour {
         eDungeonUIType = CC.UIActionType.eStartOption;
         bNewGame = true;
         bLoadDefence = false;
+        bDungeonSetToMonSet = false;
+        dataTempEquipment = null;
         listCardSelector.Clear();
         listDungeonSetData.Clear();
         listBattleReward.Clear();
