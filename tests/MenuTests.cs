@@ -388,11 +388,10 @@ public class MenuTests
     public void MaseogFromAFinishedRunBuysARebirthItemWhichTakesEffectInTheRun()
     {
         var game = Game.NewRun();
-        GC.current.uMaseog = 49;
         pageDefence.obj.GameOver();
         var over = Assert.IsType<PopupGameOver>(UIMgr.focused);
         long uMaseog = GC.current.uMaseog;
-        Assert.True(uMaseog > 49);
+        Assert.True(uMaseog > 0);
         over.OnClickClose();
         game.Wait(3f);
         game.Page<pageTitle>().OnClickNewGame();
@@ -403,7 +402,7 @@ public class MenuTests
         var store = OpenStore(game);
         Assert.Equal(uMaseog.ToString("N0"), store.textMaseog.text);
         var pack = Row(store, ValueKey.eRebirthPack1);
-        Assert.Equal(new[] { "Rebirth Pack", "50", "(0/35)" }, new[] { pack.textName.text, pack.textPrice.text, pack.textCnt.text });
+        Assert.Equal(new[] { "Rebirth Pack", "1", "(0/35)" }, new[] { pack.textName.text, pack.textPrice.text, pack.textCnt.text });
         Assert.True(pack.btn.interactable);
         var skin = Row(store, ValueKey.eMWIfrit);
         Assert.Equal("", skin.textPrice.text);
@@ -416,7 +415,7 @@ public class MenuTests
         Assert.True(store.btnBuy.interactable);
 
         store.OnClickBuy();
-        Assert.Equal((uMaseog - 50).ToString("N0"), store.textMaseog.text);
+        Assert.Equal((uMaseog - 1).ToString("N0"), store.textMaseog.text);
         Assert.Equal("(1/35)", pack.textCnt.text);
         var bought = GC.GetPlayerRebirthStoreData(ValueKey.eRebirthPack1).dictDetail.Single(d => d.Value == 1).Key;
         Assert.True(GC.CheckBuyRebirthStoreItem(bought));
@@ -436,7 +435,7 @@ public class MenuTests
         GC.current.dictRebirthStore.Add(ValueKey.eRebirthPack1, record);
         foreach (var eKey in BData.listRebirthStorePack[0].listDetail)
             record.dictDetail[eKey] = eKey == ValueKey.eStartRelic ? 0 : BData.GetRebirthStore(eKey).nMax;
-        GC.current.uMaseog = 120;
+        GC.current.uMaseog = 3;
 
         var store = OpenStore(game);
         var pack = Row(store, ValueKey.eRebirthPack1);
@@ -453,7 +452,7 @@ public class MenuTests
         Assert.Equal(Color.gray, pack.imgItemThumb.color);
         pack.OnClick();
         store.OnClickBuy();
-        Assert.Equal(70, GC.current.uMaseog);
+        Assert.Equal(2, GC.current.uMaseog);
 
         // A purchase the store answers paid records the offer and its items; the original skin goes with the demon lord.
         Purchaser.single.SetPurchase(ShopID.eMWIfrit);
