@@ -11,8 +11,6 @@ public class BattleTests
 {
     static pageDefence page => pageDefence.obj;
 
-    static void NoError(Game game) => Assert.DoesNotContain(game.log, l => l.StartsWith("error"));
-
     static long Area(int x, int y) => GC.current.dictAreaBlueprint.Values.First(a => a.nGridX == x && a.nGridY == y).uID;
 
     // A new run with nMonster goblins and the rooms (x, y, key) built; the player ends the start
@@ -97,7 +95,7 @@ public class BattleTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal(51f, page.rtBionicPanel.anchoredPosition.x);
         Assert.False(page.goGameSpeed.activeSelf);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -173,7 +171,7 @@ public class BattleTests
         game.Wait(3f);
         Assert.Equal("x0.5", page.AttachTxt.text);
         Assert.Equal(0.5f, Time.timeScale);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -211,7 +209,7 @@ public class BattleTests
         msg.OnYes();
         game.Wait(2f);
         Assert.Equal(UIActionType.eActionCardTree, GC.eDungeonUIType);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -235,7 +233,7 @@ public class BattleTests
         game.Wait(3f);
         Assert.Equal("scene 1_Title", game.log.Last(l => l.StartsWith("scene")));
         Assert.False(game.Page<pageTitle>().itemContinue.interactable);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -266,7 +264,7 @@ public class BattleTests
         Assert.NotSame(tree, GC.current.eTaskTree);
         Assert.True(page.actionTreeCanvas.gameObject.activeSelf);
         Assert.Single(game.log, l => l == "music Music/boss_battle");
-        NoError(game);
+        game.NoError();
     }
 
     // A new run with nMonster goblins placed by Auto Place with the demon lord, out of battle.
@@ -319,7 +317,7 @@ public class BattleTests
         float fDmg = mw.CalcGiveDamage(SkillKey.eAttack, other);
         mw.AddBuff(BuffKey.eSlow, 1);
         Assert.Equal(fDmg * (1f - BData.GetSkill(SkillKey.eThetis).fValue01), mw.CalcGiveDamage(SkillKey.eAttack, other), 3);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -351,7 +349,7 @@ public class BattleTests
         goblin.AddBuff(BuffKey.eCurse, 1);
         goblin.AddBuff(BuffKey.eRage, 3);
         Assert.False(goblin.CheckBuff(BuffKey.eRage) || goblin.CheckBuff(BuffKey.eCurse));
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -371,7 +369,7 @@ public class BattleTests
         goblin.RemoveBuffByType(BuffKey.eCharm);
         goblin.AddBuff(BuffKey.eConfuse, 1);
         Assert.InRange(Enumerable.Range(0, 200).Count(_ => page.GetTarget(uRoom, false, TargetFindType.eEnemy, 1, goblin).Count > 0), 70, 130);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -405,7 +403,7 @@ public class BattleTests
         Assert.Equal(5f, GC.fMana);
         Assert.Equal(fHP, hero.fCurrentHP);
         Assert.Equal(vPos, hero.transform.position);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -428,7 +426,7 @@ public class BattleTests
         long nSoul = page.uBattleSoul;
         page.listBattleRewardItem.First(r => r.gameObject.activeSelf && r.textName.text == BData.GetStrings("eSoul")).OnClick();
         Assert.Equal(nSoul, (long)GC.uRefSoul);
-        NoError(game);
+        game.NoError();
     }
 
     [Theory]
@@ -454,7 +452,7 @@ public class BattleTests
             Assert.True(GC.CheckRelic(data.eKey));
             Assert.False(page.goBattleResultDecide.activeSelf);
         }
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -467,6 +465,6 @@ public class BattleTests
         page.AutoMonsterBatch();
         page.RefreshBatchMonster();
         Assert.Equal(new[] { SkillKey.eGoblin, SkillKey.eLeatherArmor }, Goblins.Single().listSkill);
-        NoError(game);
+        game.NoError();
     }
 }

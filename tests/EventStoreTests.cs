@@ -13,25 +13,6 @@ public class EventStoreTests
 {
     static pageDefence page => pageDefence.obj;
 
-    // A new run past its start options, on the action tree; the start takes 100 gold, so the
-    // run holds no monster, room or relic yet.
-    static Game ToTree()
-    {
-        Game game;
-        ScrollItemActionEvent gold;
-        do
-        {
-            game = Game.NewRun();
-            gold = page.listEventItem.FirstOrDefault(i => i.gameObject.activeSelf && i.textDist.text == "Gain 100 gold.");
-        }
-        while (gold == null);
-        gold.OnClick();
-        game.Wait(1f);
-        page.listEventItem[0].OnClick();
-        game.Wait(4f);
-        return game;
-    }
-
     // The player picks a card of the next row of the tree, made eKey, and takes it; a seed set
     // just before the take fixes its rolls.
     static void Pick(Game game, TaskKey eKey, int nSeed = -1)
@@ -89,7 +70,7 @@ public class EventStoreTests
     [Fact]
     public void AnEventShowsItsChoicesAndAFailedRobberyTurnsIntoTheRevenge()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         GC.current.eLastActionEventKey = EventKey.eWanderingMerchant;    // the event the run stopped on
         Pick(game, TaskKey.eEvent);
 
@@ -118,7 +99,7 @@ public class EventStoreTests
     [Fact]
     public void AnEventCardThatTurnsIntoABattleGoesToBattle()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         int nSeed = Seed(() => Random.Range(0, 100) < 15);
         game.log.Clear();
         Pick(game, TaskKey.eEvent, nSeed);
@@ -131,7 +112,7 @@ public class EventStoreTests
     [Fact]
     public void EventCommandsGainAndLoseAndAFailedRandomStepStopsTheRest()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         GC.nGold = 100;
         float fMax = GC.statMW.fCalcHP;
         Assert.True(page.CalcActionEvent(new[] { "eGainGold,50", "eLoseHP,30", "eHealHP,10", "eGainMaxHP,20", "eGainAtk,3" }));
@@ -175,7 +156,7 @@ public class EventStoreTests
     [Fact]
     public void TheDealerSellsItsItemsForGoldAndOpensWhatWasBought()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         GC.nGold = 1000;
         Pick(game, TaskKey.eDealer);
         Assert.Equal(UIActionType.eActionDealer, GC.eDungeonUIType);
@@ -215,7 +196,7 @@ public class EventStoreTests
     [Fact]
     public void StorePricesRiseWithEachPurchaseOfTheirKind()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         GC.nGold = 1000;
         Pick(game, TaskKey.eDealer);
         Buy(game, ActionStoreKey.eEgg);
@@ -237,7 +218,7 @@ public class EventStoreTests
     [Fact]
     public void APurchaseSurvivesQuittingAndContinuing()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         Pick(game, TaskKey.eDealer);
         Buy(game, ActionStoreKey.eBuildPack);
         var rooms = page.listCardSelectItem.Where(g => g != null && g.activeSelf).Select(g => g.GetComponent<ScrollItemCard>().textName.text).ToList();
@@ -264,7 +245,7 @@ public class EventStoreTests
     [Fact]
     public void MonsterSaleTotalsThePickedMonstersAndSellingPaysTheGold()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         long a = Monster(8), b = Monster(1), c = Monster(14);
         Pick(game, TaskKey.eDealer);
         Buy(game, ActionStoreKey.eMonSale);
@@ -298,7 +279,7 @@ public class EventStoreTests
     [Fact]
     public void RoomSpecialModificationMergesThePickedRoomsIntoTheNewRoom()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         long r1 = Build(RoomKey.ePrison), r2 = Build(RoomKey.ePrison);
         GC.nGold = 150;
         Pick(game, TaskKey.eDealer);
@@ -342,7 +323,7 @@ public class EventStoreTests
     [Fact]
     public void MonsterSpecialModificationMergesTheMaterialsAndIsMadeOnce()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         GC.nGold = 1000;
         long a = Monster(8), b = Monster(9);
         Pick(game, TaskKey.eDealer);
@@ -383,7 +364,7 @@ public class EventStoreTests
     [Fact]
     public void TheDarkDealerAwakensAMonsterIntoEquipmentAndCorruptsAPrisonerForSoul()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         Build(RoomKey.eAltar);
         GC.uSoul = 25;
         long m1 = Monster(8), m2 = Monster(1);
@@ -426,7 +407,7 @@ public class EventStoreTests
     [Fact]
     public void DecadenceOfAnUnbrokenPrisonerGivesAMonsterOfItsGradeOrLower()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         Build(RoomKey.eAltar);
         for (int i = 0; i < 5; i++)
         {
@@ -449,7 +430,7 @@ public class EventStoreTests
     [Fact]
     public void SacrificeCountsOnlyThePickedPrisonersAndAsksBeforeSoulIsLost()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         Build(RoomKey.eAltar);
         GC.uSoul = 40;                                          // of 50
         long p1 = Prisoner(10001), p2 = Prisoner(10005);
@@ -481,7 +462,7 @@ public class EventStoreTests
     [Fact]
     public void TortureTakesAPrisonerAToolAndAMonsterAndTheToolsShowWhatTheyHold()
     {
-        var game = ToTree();
+        var game = Game.ToTree();
         Build(RoomKey.ePrison);
         long m = Monster(8);
         long p = Prisoner(10005);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using CC;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -37,6 +38,25 @@ public sealed class Game
         game.Wait(3f);
         return game;
     }
+
+    /// <summary>
+    /// A new run offered the gold option alone; the player takes it and ends the options, so the
+    /// tree (with row 0 as given) is laid out by the reloaded page.
+    /// </summary>
+    public static Game ToTree(params TaskKey[] arrRow0)
+    {
+        var game = NewRun();
+        for (int x = 0; x < arrRow0.Length; x++)
+            GC.current.eTaskTree[x, 0] = arrRow0[x];
+        pageDefence.obj.InitStartOptionEvnet(new List<StartOptionData> { BData.GetStartOption(EventKey.eStartOptionGold) });
+        pageDefence.obj.listEventItem[0].OnClick();
+        game.Wait(1f);
+        pageDefence.obj.listEventItem[0].OnClick();
+        game.Wait(4f);
+        return game;
+    }
+
+    public void NoError() => Assert.DoesNotContain(log, l => l.StartsWith("error"));
 
     public void Wait(float seconds) => Program.Wait(seconds);
 

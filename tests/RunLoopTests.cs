@@ -12,24 +12,7 @@ public class RunLoopTests
 {
     static pageDefence page => pageDefence.obj;
 
-    static void NoError(Game game) => Assert.DoesNotContain(game.log, l => l.StartsWith("error"));
-
     static List<ActionCard> Cards(int y) => page.actionTreeCanvas.listCard.Where(c => c.gameObject.activeSelf && c.nY == y).ToList();
-
-    // A new run offered the gold option alone; the player takes it and ends the options, so the
-    // tree (with row 0 as given) is laid out by the reloaded page.
-    static Game ToTree(params TaskKey[] arrRow0)
-    {
-        var game = Game.NewRun();
-        for (int x = 0; x < arrRow0.Length; x++)
-            GC.current.eTaskTree[x, 0] = arrRow0[x];
-        page.InitStartOptionEvnet(new List<StartOptionData> { BData.GetStartOption(EventKey.eStartOptionGold) });
-        page.listEventItem[0].OnClick();
-        game.Wait(1f);
-        page.listEventItem[0].OnClick();
-        game.Wait(4f);
-        return game;
-    }
 
     // The player taps the tree card at (x, y), then the raised pick; an event card turns into a
     // battle when the pick's first roll is under 15.
@@ -89,7 +72,7 @@ public class RunLoopTests
         Assert.False(page.goUIActionEvent.activeSelf);
         Assert.Equal("D+1", page.textDay.text);
         Assert.Equal(200, GC.nGold);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -109,13 +92,13 @@ public class RunLoopTests
         Assert.True(page.goUIActionEvent.activeSelf);
         Assert.Equal(BData.GetStrings("UI0129"), page.txtEventDesc.text);
         Assert.DoesNotContain("scene 2_Defence", game.log.Skip(game.log.IndexOf("scene 2_Defence") + 1));
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
     public void TheTreeShowsTheTaskTreeAndOnlyTheNextRowCanBePicked()
     {
-        var game = ToTree(TaskKey.eDungeon, TaskKey.eTreasure, TaskKey.eDungeon);
+        var game = Game.ToTree(TaskKey.eDungeon, TaskKey.eTreasure, TaskKey.eDungeon);
         var tree = GC.current.eTaskTree;
         var shown = page.actionTreeCanvas.listCard.Where(c => c.gameObject.activeSelf).ToList();
         Assert.Equal(tree.Length, shown.Count);
@@ -134,7 +117,7 @@ public class RunLoopTests
         Assert.All(Cards(0).Concat(Cards(2)), c => Assert.False(c.btn.interactable));
         Assert.All(Cards(1), c => Assert.True(c.btn.interactable));
         Assert.Same(page, UIMgr.focused);
-        NoError(game);
+        game.NoError();
     }
 
     [Theory]
@@ -148,7 +131,7 @@ public class RunLoopTests
     [InlineData(TaskKey.eDarkDealer)]
     public void EachKindOfCardOpensItsScreen(TaskKey eKey)
     {
-        var game = ToTree(eKey);
+        var game = Game.ToTree(eKey);
         int nScene = game.log.Count(l => l == "scene 2_Defence");
         Pick(game, 0, 0);
         Assert.Equal("D+2", page.textDay.text);
@@ -177,13 +160,13 @@ public class RunLoopTests
             Assert.Equal(3, page.listHeroUpgradeItem.Count(i => i.gameObject.activeSelf));
         if (eKey == TaskKey.eDarkDealer)
             Assert.Equal(3, page.listDarkDealerActionCard.Count(c => c.gameObject.activeSelf));
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
     public void TheMinimapShowsTheRouteAndAStopTellsWhatItIs()
     {
-        var game = ToTree(TaskKey.eDungeon, TaskKey.eDungeon, TaskKey.eDungeon);
+        var game = Game.ToTree(TaskKey.eDungeon, TaskKey.eDungeon, TaskKey.eDungeon);
         Pick(game, 1, 0);
         page.OnClickActionCardMenu();
         Assert.True(page.goUIMiniMap.activeSelf);
@@ -206,13 +189,13 @@ public class RunLoopTests
         var lines = Program.Show(UIMgr.focused);
         Assert.Contains(lines, l => l.Contains("txtName \"" + BData.GetAction(eKey).strName + "\""));
         Assert.Contains(lines, l => l.Contains("txtDesc \"" + BData.GetAction(eKey).strDesc + "\""));
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
     public void AfterDayTwentyTheReviewIsAskedOnceOnTheWayBackToTheTree()
     {
-        var game = ToTree(TaskKey.eDungeon);
+        var game = Game.ToTree(TaskKey.eDungeon);
         GC.current.eTaskTree[0, 1] = TaskKey.eDungeon;
         GC.current.eTaskTree[0, 2] = TaskKey.eDungeon;
         Pick(game, 0, 0);
@@ -233,7 +216,7 @@ public class RunLoopTests
         Rest(game);
         Assert.Same(page, UIMgr.focused);
         Assert.True(page.actionTreeCanvas.gameObject.activeSelf);
-        NoError(game);
+        game.NoError();
 
         // The answer lasts into the next run.
         GC.StartNewRun(MawangKey.eMWTest, 1);
@@ -249,7 +232,7 @@ public class RunLoopTests
         game.Wait(3f);
         Assert.DoesNotContain("scene 2_Defence", game.log);
 
-        game = ToTree(TaskKey.eDarkDealer);
+        game = Game.ToTree(TaskKey.eDarkDealer);
         Pick(game, 0, 0);
         var title = Restart(game);
         Assert.True(title.itemContinue.interactable);
@@ -259,13 +242,13 @@ public class RunLoopTests
         Assert.Equal(UIActionType.eDarkDealer, GC.eDungeonUIType);
         Assert.True(page.goUIDarkDealerMain.activeSelf);
         Assert.Equal(3, page.listDarkDealerActionCard.Count(c => c.gameObject.activeSelf));
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
     public void AnEventTurnedBattleIsABattleAgainOnContinue()
     {
-        var game = ToTree(TaskKey.eEvent);
+        var game = Game.ToTree(TaskKey.eEvent);
         Pick(game, 0, 0, true);
         Assert.Equal(EventKey.eBattle, GC.current.eLastActionEventKey);
         Assert.Equal(UIActionType.eBattle, GC.eDungeonUIType);
@@ -276,7 +259,7 @@ public class RunLoopTests
         Assert.Equal(UIActionType.eBattle, GC.eDungeonUIType);
         Assert.True(page.goUIBattle.activeSelf);
         Assert.Equal("D+2", page.textDay.text);
-        NoError(game);
+        game.NoError();
     }
 
     [Fact]
@@ -303,6 +286,6 @@ public class RunLoopTests
         Assert.Equal(UIActionType.eActionCardTree, GC.eDungeonUIType);
         Assert.True(page.actionTreeCanvas.gameObject.activeSelf);
         Assert.All(Cards(1), c => Assert.True(c.btn.interactable));
-        NoError(game);
+        game.NoError();
     }
 }
