@@ -17,27 +17,7 @@ public class ActionTreeCanvas : MonoBehaviour
     const float fGapX = 260f;
     const float fGapY = 380f;
 
-    /// <summary>
-    /// Returns the first hidden card, or clones the first card when all are in use; the list must
-    /// never be empty.
-    /// </summary>
-    ActionCard NextCard
-    {
-        get
-        {
-            for (int i = 0; i < listCard.Count; i++)
-            {
-                if (!listCard[i].gameObject.activeSelf)
-                    return listCard[i];
-            }
-
-            GameObject go = Instantiate(listCard[0].gameObject);
-            go.transform.SetParent(listCard[0].transform.parent, false);
-            ActionCard card = go.GetComponent<ActionCard>();
-            listCard.Add(card);
-            return card;
-        }
-    }
+    ActionCard NextCard => UIMgr.NextItem(listCard);
 
     /// <summary>
     /// Lays the tree out again from GC.current.eTaskTree; with bSelectable the next row can be

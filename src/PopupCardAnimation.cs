@@ -23,27 +23,7 @@ public class PopupCardAnimation : UIMgr
         textGoods.gameObject.SetActive(false);
     }
 
-    /// <summary>
-    /// Returns the first hidden card, or clones the first card when all are in use; the list must
-    /// never be empty.
-    /// </summary>
-    ScrollItemCard NextCard
-    {
-        get
-        {
-            for (int i = 0; i < listCard.Count; i++)
-            {
-                if (!listCard[i].gameObject.activeSelf)
-                    return listCard[i];
-            }
-
-            GameObject go = Instantiate(listCard[0].gameObject);
-            go.transform.SetParent(listCard[0].transform.parent, false);
-            ScrollItemCard card = go.GetComponent<ScrollItemCard>();
-            listCard.Add(card);
-            return card;
-        }
-    }
+    ScrollItemCard NextCard => UIMgr.NextItem(listCard);
 
     public void StartRemoveCardAni(List<PlayerMonsterData> list)
     {

@@ -41,25 +41,5 @@ public class PopupDifficult : UIMgr
             NextHeroUpgrade.InitHeroUpgradeCard(pair.Key, (RectTransform)transform, (RectTransform)transform, pair.Value, false);
     }
 
-    /// <summary>
-    /// Returns the first hidden card, or clones the first card when all are in use; the list must
-    /// never be empty.
-    /// </summary>
-    ScrollItemHeroUpgrade NextHeroUpgrade
-    {
-        get
-        {
-            for (int i = 0; i < listHeroUpgrade.Count; i++)
-            {
-                if (!listHeroUpgrade[i].gameObject.activeSelf)
-                    return listHeroUpgrade[i];
-            }
-
-            GameObject go = Instantiate(listHeroUpgrade[0].gameObject);
-            go.transform.SetParent(listHeroUpgrade[0].transform.parent, false);
-            ScrollItemHeroUpgrade item = go.GetComponent<ScrollItemHeroUpgrade>();
-            listHeroUpgrade.Add(item);
-            return item;
-        }
-    }
+    ScrollItemHeroUpgrade NextHeroUpgrade => UIMgr.NextItem(listHeroUpgrade);
 }

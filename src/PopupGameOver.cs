@@ -48,27 +48,7 @@ public class PopupGameOver : UIMgr
         return nPt;
     }
 
-    /// <summary>
-    /// Returns the first hidden line, or clones the first line when all are in use; the list must
-    /// never be empty.
-    /// </summary>
-    ScrollItemGameOver NextLine
-    {
-        get
-        {
-            for (int i = 0; i < listLine.Count; i++)
-            {
-                if (!listLine[i].gameObject.activeSelf)
-                    return listLine[i];
-            }
-
-            GameObject go = Instantiate(listLine[0].gameObject);
-            go.transform.SetParent(listLine[0].transform.parent, false);
-            ScrollItemGameOver line = go.GetComponent<ScrollItemGameOver>();
-            listLine.Add(line);
-            return line;
-        }
-    }
+    ScrollItemGameOver NextLine => UIMgr.NextItem(listLine);
 
     bool bEnd;
 

@@ -44,27 +44,7 @@ public class PopupRebirthStore : UIMgr
         SelectItem(ValueKey.eNone);
     }
 
-    /// <summary>
-    /// Returns the first hidden row, or clones the first row when all are in use; the list must
-    /// never be empty.
-    /// </summary>
-    ScrollItemMaseogStore NextItem
-    {
-        get
-        {
-            for (int i = 0; i < listItem.Count; i++)
-            {
-                if (!listItem[i].gameObject.activeSelf)
-                    return listItem[i];
-            }
-
-            GameObject go = Instantiate(listItem[0].gameObject);
-            go.transform.SetParent(listItem[0].transform.parent, false);
-            ScrollItemMaseogStore item = go.GetComponent<ScrollItemMaseogStore>();
-            listItem.Add(item);
-            return item;
-        }
-    }
+    ScrollItemMaseogStore NextItem => UIMgr.NextItem(listItem);
 
     /// <summary>The row picked, the one the buy button buys; eNone when none is.</summary>
     public void SelectItem(ValueKey eKey)

@@ -24,28 +24,9 @@ public class PopupSuccession : UIMgr
 
         // State 1 marks each of them as handed on.
         for (int i = 0; i < GC.current.listSuccRoom.Count; i++)
-            Next(listRoom).InitItem(GC.current.listSuccRoom[i], 1);
+            NextItem(listRoom).InitItem(GC.current.listSuccRoom[i], 1);
         for (int i = 0; i < GC.current.listSuccMonster.Count; i++)
-            Next(listMonster).InitItem(GC.current.listSuccMonster[i], 1);
-    }
-
-    /// <summary>
-    /// Returns the first hidden row, or clones the first row when all are in use; the list must
-    /// never be empty.
-    /// </summary>
-    static T Next<T>(List<T> list) where T : MonoBehaviour
-    {
-        for (int i = 0; i < list.Count; i++)
-        {
-            if (!list[i].gameObject.activeSelf)
-                return list[i];
-        }
-
-        GameObject go = Instantiate(list[0].gameObject);
-        go.transform.SetParent(list[0].transform.parent, false);
-        T item = go.GetComponent<T>();
-        list.Add(item);
-        return item;
+            NextItem(listMonster).InitItem(GC.current.listSuccMonster[i], 1);
     }
 
     public override void OnClickClose()

@@ -38,27 +38,7 @@ public class PopupTortureTool : UIMgr
         }
     }
 
-    /// <summary>
-    /// Returns the first hidden slot, or clones the first slot when all are in use; the list must
-    /// never be empty.
-    /// </summary>
-    ScrollItemTortureTool NextItem
-    {
-        get
-        {
-            for (int i = 0; i < listItem.Count; i++)
-            {
-                if (!listItem[i].gameObject.activeSelf)
-                    return listItem[i];
-            }
-
-            GameObject go = Instantiate(listItem[0].gameObject);
-            go.transform.SetParent(listItem[0].transform.parent, false);
-            ScrollItemTortureTool item = go.GetComponent<ScrollItemTortureTool>();
-            listItem.Add(item);
-            return item;
-        }
-    }
+    ScrollItemTortureTool NextItem => UIMgr.NextItem(listItem);
 
     public void ShowTooltip(string strTitle, string strDesc, RectTransform rtTarget)
     {

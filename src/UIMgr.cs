@@ -118,6 +118,25 @@ public class UIMgr : MonoBehaviour
         GetMsg().SetMsg(strMsg, bAutoClose, bSound);
     }
 
+    /// <summary>
+    /// Returns the list's first hidden item, or clones the first item when all are in use; the
+    /// list must never be empty.
+    /// </summary>
+    public static T NextItem<T>(List<T> list) where T : MonoBehaviour
+    {
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (!list[i].gameObject.activeSelf)
+                return list[i];
+        }
+
+        GameObject go = Instantiate(list[0].gameObject);
+        go.transform.SetParent(list[0].transform.parent, false);
+        T item = go.GetComponent<T>();
+        list.Add(item);
+        return item;
+    }
+
     /// <summary>The sound and fade objects live across scene changes, made on first use.</summary>
     static GameObject GetShared(string strName)
     {

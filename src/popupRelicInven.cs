@@ -48,27 +48,7 @@ public class popupRelicInven : UIMgr
         }
     }
 
-    /// <summary>
-    /// Returns the first hidden entry, or clones the first entry when all are in use; the list
-    /// must never be empty.
-    /// </summary>
-    TopRelicElt NextRelic
-    {
-        get
-        {
-            for (int i = 0; i < listRelic.Count; i++)
-            {
-                if (!listRelic[i].gameObject.activeSelf)
-                    return listRelic[i];
-            }
-
-            GameObject go = Instantiate(listRelic[0].gameObject);
-            go.transform.SetParent(listRelic[0].transform.parent, false);
-            TopRelicElt elt = go.GetComponent<TopRelicElt>();
-            listRelic.Add(elt);
-            return elt;
-        }
-    }
+    TopRelicElt NextRelic => UIMgr.NextItem(listRelic);
 
     /// <summary>Takes the mark off every relic, before the one clicked is marked.</summary>
     public void resetRelicList()
