@@ -27,14 +27,14 @@ public class pageTitle : UIMgr
         itemNewGame.Init(BData.GetStrings("TitleNewGame"));
         itemNewGame.interactable = true;
 
-        ShowItems(listMawangItem, false);
-        ShowItems(listLvPickItem, false);
+        HideItems(listMawangItem);
+        HideItems(listLvPickItem);
     }
 
-    static void ShowItems<T>(List<T> list, bool bShow) where T : MonoBehaviour
+    static void HideItems<T>(List<T> list) where T : MonoBehaviour
     {
         for (int i = 0; i < list.Count; i++)
-            list[i].gameObject.SetActive(bShow);
+            list[i].gameObject.SetActive(false);
     }
 
     public void OnClickContinue()
@@ -55,11 +55,11 @@ public class pageTitle : UIMgr
     /// <summary>Lists every demon lord, locked until its rebirth item is bought.</summary>
     public void OnClickNewGame()
     {
-        int nIdx = 0;
+        HideItems(listMawangItem);
         foreach (MawangKey eKey in Enum.GetValues(typeof(MawangKey)))
         {
             MawangData data = BData.GetMawang(eKey);
-            GetItem(listMawangItem, nIdx++).InitItem(eKey, IsLocked(data), data.eSkin);
+            NextItem(listMawangItem).InitItem(eKey, IsLocked(data), data.eSkin);
         }
     }
 
@@ -80,7 +80,8 @@ public class pageTitle : UIMgr
         // The level rows read the rebirth level of the demon lord being picked.
         GC.current.eMawang = eKey;
 
-        ShowItems(listMawangItem, false);
+        HideItems(listMawangItem);
+        HideItems(listLvPickItem);
 
         for (int nLv = 1; nLv <= GC.GetMawangMaxLevel(eKey); nLv++)
         {
@@ -94,7 +95,7 @@ public class pageTitle : UIMgr
                     strDesc = perk.strDesc;
                 }
             }
-            GetItem(listLvPickItem, nLv - 1).InitPick(nLv, strTitle, strDesc);
+            NextItem(listLvPickItem).InitPick(nLv, strTitle, strDesc);
         }
     }
 
@@ -110,17 +111,5 @@ public class pageTitle : UIMgr
         GC.StartNewRun(GC.current.eMawang, nLv);
         UIMgr.PlaySoundOneShot("Menu3D_pageStart");
         UIMgr.ChangeScene("2_Defence", 1f, 1f, Color.black);
-    }
-
-    /// <summary>The list's item at nIdx; the first item is the template for the rest.</summary>
-    static T GetItem<T>(List<T> list, int nIdx) where T : MonoBehaviour
-    {
-        while (list.Count <= nIdx)
-        {
-            T item = Instantiate(list[0].gameObject).GetComponent<T>();
-            item.transform.SetParent(list[0].transform.parent, false);
-            list.Add(item);
-        }
-        return list[nIdx];
     }
 }
