@@ -3,7 +3,6 @@
 public class GPGSMgr
 {
     public static GPGSMgr single { get; } = new GPGSMgr();
-    public bool isSignedIn { get; private set; }
     public int nSignInTries { get; private set; }
 
     public void InitializeGPGS() => nSignInTries++;

@@ -419,7 +419,6 @@ namespace UnityEngine.SceneManagement
 
         /// <summary>Loads at the end of the frame, as the engine does.</summary>
         public static void LoadScene(string name) => pending = name;
-        public static Scene GetActiveScene() => active;
 
         /// <summary>After the scene's objects woke, before their Start.</summary>
         public static event Action<Scene> sceneLoaded;

@@ -43,7 +43,6 @@ namespace UnityEngine
         public Vector3 eulerAngles;
         public static Quaternion Euler(float x, float y, float z) => new Quaternion { eulerAngles = new Vector3(x, y, z) };
         public static Quaternion Euler(Vector3 v) => Euler(v.x, v.y, v.z);
-        public static Quaternion identity => default;
     }
 
     public struct Color

@@ -53,10 +53,8 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
     }
     public class Button : Selectable { }
-    public class Toggle : Selectable
-    {
-        public bool isOn { get; set; }
-    }
+    public class Toggle : Selectable { }
+
 
     public class GraphicRaycaster : Behaviour { }
 
