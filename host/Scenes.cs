@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -32,6 +33,14 @@ public static class Scenes
                 // The heroes come in from beyond the entrance column (column 0, at x 0).
                 foreach (Transform tr in new[] { pageDefence.obj.trYM, pageDefence.obj.trYT, pageDefence.obj.trYB })
                     tr.position = new Vector3(144, 0);
+                // The power bar has a slot for each of a demon lord's four powers (Mawang.txt).
+                List<PowerElt> listPower = pageDefence.obj.listPower;
+                while (listPower.Count < 4)
+                {
+                    GameObject goPower = Object.Instantiate(listPower[0].gameObject);
+                    goPower.transform.SetParent(listPower[0].transform.parent, false);
+                    listPower.Add(goPower.GetComponent<PowerElt>());
+                }
             }
         };
     }

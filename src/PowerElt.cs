@@ -26,8 +26,16 @@ public class PowerElt : MonoBehaviour
         RefreshManaCost();
     }
 
+    /// <summary> A tap on the button readies the power. </summary>
+    public void OnClick()
+    {
+        pageDefence.obj.OnReadyPower(eID);
+    }
+
     public void RefreshManaCost()
     {
+        // A hidden slot has no power bound, and no cost to show.
+        if (eID == CC.PowerKey.eNone) return;
         int nCost = GC.GetPowerCost(eID);
         txtCost.text = nCost.ToString();
         txtCost.color = GC.fMana >= nCost ? Color.white : Color.red;
