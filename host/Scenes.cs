@@ -41,6 +41,11 @@ public static class Scenes
                     goPower.transform.SetParent(listPower[0].transform.parent, false);
                     listPower.Add(goPower.GetComponent<PowerElt>());
                 }
+                // What the page shows only on demand starts hidden.
+                pageDefence page = pageDefence.obj;
+                foreach (GameObject goHidden in new[] { page.topMenuRollbackButton, page.imgTopUnderScreen.gameObject, page.goDay,
+                    page.goEndBossBattle, page.txtTempBossEnd.gameObject })
+                    goHidden.SetActive(false);
             }
         };
     }
