@@ -124,6 +124,13 @@ public static class Program
         if (Find(target) == null && go != null)
             target = go.GetComponents<Component>().FirstOrDefault(c => Find(c) != null) ?? target;
         var method = Find(target) ?? throw new MissingMethodException(target.GetType().Name, parts[^1]);
+        // A button that is not interactable takes no tap: the object's own Button, or the one its component holds.
+        var btn = parts.Length == 1 ? null : go?.GetComponent<Button>() ?? target.GetType().GetFields().Select(f => f.GetValue(target)).OfType<Button>().FirstOrDefault();
+        if (btn != null && !btn.interactable)
+        {
+            Console.WriteLine("refused: " + path + " (not interactable)");
+            return null;
+        }
         var values = method.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
         return method.Invoke(target, values);
     }
