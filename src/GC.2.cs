@@ -12,7 +12,12 @@ using Random = UnityEngine.Random;
 public partial class GC : MonoBehaviour {
 
     public static CC.PlayerData current { get; set; } = new CC.PlayerData();
-    public static CC.OptionData option { get; set; } = new CC.OptionData();
+    /// <summary>The settings, kept in the save state so they are saved and read back with it.</summary>
+    public static CC.OptionData option
+    {
+        get { return current.option; }
+        set { current.option = value; }
+    }
 
     #region Run values
 
@@ -217,6 +222,7 @@ public partial class GC : MonoBehaviour {
         data.dictBool = last.dictBool;
         data.listSuccRoom = last.listSuccRoom;
         data.listSuccMonster = last.listSuccMonster;
+        data.option = last.option;
 
         data.isPlaying = true;
         data.eMawang = eMawang;

@@ -88,5 +88,7 @@ namespace CC
         // Rooms and monsters handed on from the last run.
         public List<PlayerAreaData> listSuccRoom = new List<PlayerAreaData>();
         public List<PlayerMonsterData> listSuccMonster = new List<PlayerMonsterData>();
+        // The settings (GC.option).
+        public OptionData option = new OptionData();
     }
 }

@@ -27,8 +27,29 @@ public static class SaveManager
 
     public static void PlayerDataSave()
     {
+        Write(GC.current);
+    }
+
+    /// <summary>
+    /// Writes the settings (GC.option) into the save, leaving the run saved there as it was: a
+    /// setting changed in the middle of a day does not save the day.
+    /// </summary>
+    public static void OptionSave()
+    {
+        CC.PlayerData data = File.Exists(strPath) ? Read() : new CC.PlayerData();
+        data.option = GC.option;
+        Write(data);
+    }
+
+    static void Write(CC.PlayerData data)
+    {
         Directory.CreateDirectory(Application.persistentDataPath);
-        File.WriteAllText(strPath, JsonConvert.SerializeObject(GC.current, settings));
+        File.WriteAllText(strPath, JsonConvert.SerializeObject(data, settings));
+    }
+
+    static CC.PlayerData Read()
+    {
+        return JsonConvert.DeserializeObject<CC.PlayerData>(File.ReadAllText(strPath), settings);
     }
 
     /// <summary>
@@ -38,7 +59,7 @@ public static class SaveManager
     public static bool PlayerDataLoad()
     {
         if (!File.Exists(strPath)) return false;
-        GC.current = JsonConvert.DeserializeObject<CC.PlayerData>(File.ReadAllText(strPath), settings);
+        GC.current = Read();
         GC.bLoadDefence = false;
         GC.bNewGame = false;
         return true;
@@ -49,7 +70,7 @@ public static class SaveManager
     /// </summary>
     public static bool isSavedRun
     {
-        get { return File.Exists(strPath) && JsonConvert.DeserializeObject<CC.PlayerData>(File.ReadAllText(strPath), settings).isPlaying; }
+        get { return File.Exists(strPath) && Read().isPlaying; }
     }
 
     // The data classes are saved by their fields; their read-only properties (copy, fValue1...)

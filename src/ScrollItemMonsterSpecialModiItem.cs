@@ -44,6 +44,8 @@ public class ScrollItemMonsterSpecialModiItem : MonoBehaviour
         UnitData data = BData.GetUnit(sID);
         imgUnit.sprite = data.imgIcon;
         imgUnit.color = bLock ? Color.black : bHave ? Color.white : Color.gray;
+        // A monster not held shows gray, its name too.
+        textName.color = bHave ? Color.white : Color.gray;
         textName.text = bLock ? "???" : data.strName;
         goLock.SetActive(bLock);
         gameObject.SetActive(true);

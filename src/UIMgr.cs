@@ -9,8 +9,8 @@ using UnityEngine.UI;
 /// </summary>
 public class UIMgr : MonoBehaviour
 {
-    static AudioSource audioEffect;
-    static AudioSource audioMusic;
+    static AudioSource effect;
+    static AudioSource music;
     static Fader fader;
 
     /// <summary>
@@ -145,10 +145,35 @@ public class UIMgr : MonoBehaviour
         return go;
     }
 
+    /// <summary>
+    /// The sources the sounds and the music play through, made on first use; the defence page
+    /// takes them as its own (aEffectAudio, aBgmAudio), so its settings reach what plays.
+    /// </summary>
+    public static AudioSource audioEffect
+    {
+        get
+        {
+            if (effect == null)
+                effect = GetShared("SoundEffect").AddComponent<AudioSource>();
+            return effect;
+        }
+    }
+
+    public static AudioSource audioMusic
+    {
+        get
+        {
+            if (music == null)
+            {
+                music = GetShared("Music").AddComponent<AudioSource>();
+                music.loop = true;
+            }
+            return music;
+        }
+    }
+
     public static void PlaySoundOneShot(string strSound)
     {
-        if (audioEffect == null)
-            audioEffect = GetShared("SoundEffect").AddComponent<AudioSource>();
         audioEffect.volume = GC.option.bMute ? 0 : GC.option.fEffectVolume;
         audioEffect.PlayOneShot(Resources.Load<AudioClip>("Sound/" + strSound));
     }
@@ -171,11 +196,6 @@ public class UIMgr : MonoBehaviour
     /// <summary>Starts the looping background music; the track already playing goes on as it is.</summary>
     public static void PlayMusic(string strBGM)
     {
-        if (audioMusic == null)
-        {
-            audioMusic = GetShared("Music").AddComponent<AudioSource>();
-            audioMusic.loop = true;
-        }
         AudioClip clip = Resources.Load<AudioClip>("Music/" + strBGM);
         if (audioMusic.isPlaying && audioMusic.clip.name == clip.name)
             return;
@@ -186,8 +206,8 @@ public class UIMgr : MonoBehaviour
 
     public static void StopMusic()
     {
-        if (audioMusic != null)
-            audioMusic.Stop();
+        if (music != null)
+            music.Stop();
     }
 
     /// <summary>

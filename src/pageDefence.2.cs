@@ -519,6 +519,9 @@ public partial class pageDefence : UIMgr
         vGoldTextPos = textGoldText.transform.GetComponent<RectTransform>().anchoredPosition;
 
         // 옵션설정
+        // The page's sources are the ones the sound and the music play through.
+        aBgmAudio = audioMusic;
+        aEffectAudio = audioEffect;
         SetOptionValue();
     }
     protected override void Start()

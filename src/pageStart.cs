@@ -20,6 +20,8 @@ public class pageStart : UIMgr
     {
         base.Start();
 
+        // The save is read first, so the settings saved with it apply to the first sound.
+        SaveManager.PlayerDataLoad();
         CodeStage.AntiCheat.Detectors.SpeedHackDetector.Dispose();
         textStart.text = BData.GetStrings("UI0036");
         StartCoroutine(Startblink());

@@ -253,7 +253,7 @@ public class MenuTests
             open();
             game.Wait(0.1f);
             Assert.Equal(name, UIMgr.focused.gameObject.name);
-            Assert.Equal(new[] { title }, Texts(UIMgr.focused));
+            Assert.Equal(title, Texts(UIMgr.focused)[0]);
             Escape();
             Assert.Same(page, UIMgr.focused);
         }

@@ -19,14 +19,14 @@ public class UiTests
         var page = pageDefence.obj;
 
         Escape();                                   // the page's back opens the menu
-        var menu = Assert.IsType<PopupBlank>(UIMgr.focused);
+        var menu = Assert.IsType<PopupMenu>(UIMgr.focused);
         Assert.Equal("PopupMenu", menu.gameObject.name);
         Assert.False(page.isFocusedMain);
         page.OnClickOptionMenu();                   // the page under it takes no clicks
         UIMgr quest = UIMgr.AddPage("PopupQuest");
         Assert.Same(quest, UIMgr.focused);
         game.Wait(0.1f);
-        Assert.Equal(BData.GetStrings("PopupQuest"), ((PopupBlank)quest).textTitle.text);
+        Assert.Equal(BData.GetStrings("PopupQuest"), ((PopupQuest)quest).textTitle.text);
 
         Escape();
         Assert.Same(menu, UIMgr.focused);

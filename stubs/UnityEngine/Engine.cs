@@ -229,7 +229,8 @@ namespace UnityEngine
         void Record(AudioClip c)
         {
             played.Add(c.name);
-            if (!mute && volume > 0) EngineLoop.Say((loop ? "music " : "sound ") + c.name);
+            // A sound below full volume says its volume.
+            if (!mute) EngineLoop.Say((loop ? "music " : "sound ") + c.name + (volume < 1 ? " volume " + volume.ToString(CultureInfo.InvariantCulture) : string.Empty));
         }
     }
 

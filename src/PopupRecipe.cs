@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using CC;
+
+/// <summary>
+/// The monster recipes (page "PopupRecipe"): one row for each monster made from others, with its
+/// ingredients, each shown held or not.
+/// </summary>
+public class PopupRecipe : UIMgr
+{
+    public Text textTitle;
+    public List<ScrollItemMonsterSpecialModi> listItem;
+
+    protected override void Start()
+    {
+        base.Start();
+        textTitle.text = BData.GetStrings(gameObject.name);
+
+        for (int i = 0; i < listItem.Count; i++)
+            listItem[i].gameObject.SetActive(false);
+
+        Dictionary<short, int> dictHaveUnit = GC.GetPlayerMonsterCountBySID();
+        for (int i = 0; i < BData.listSpecialModiMonster.Count; i++)
+        {
+            ScrollItemMonsterSpecialModi item = UIMgr.NextItem(listItem);
+            // The tooltips of the ingredients open inside the popup.
+            item.InitItem(BData.listSpecialModiMonster[i], dictHaveUnit, (RectTransform)transform, (RectTransform)transform);
+            item.gameObject.SetActive(true);
+        }
+    }
+}
