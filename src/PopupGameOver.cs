@@ -4,17 +4,21 @@ using UnityEngine.UI;
 using CC;
 
 /// <summary>
-/// The end of a run: its score lines and the maseog they bring, which is kept for the next runs.
-/// Closing it goes back to the title.
+/// The end of a run: its score lines and the maseog they bring, which is kept for the next runs,
+/// and the demon lord's rebirth. With succession bought, the player marks the run's monsters and
+/// rooms to hand on. Closing it goes back to the title.
 /// </summary>
 public class PopupGameOver : UIMgr
 {
     public Text textTitle;
     public List<ScrollItemGameOver> listLine;
     public ScrollItemMaseog itemMaseog;
+    public List<ScrollItemSuccPlayerMon> listMonster;
+    public List<ScrollItemSuccPlayerRoom> listRoom;
 
     /// <summary>
-    /// bClear: the run was won rather than lost. The run ends here: the maseog is added and the
+    /// bClear: the run was won rather than lost. The run ends here: the maseog is added, the demon
+    /// lord is reborn, the run's monsters and rooms are offered to hand on, and the
     /// save no longer holds a run to continue.
     /// </summary>
     public void Init(bool bClear)
@@ -38,6 +42,29 @@ public class PopupGameOver : UIMgr
 
         GC.current.uMaseog += nPt;
         GC.current.isPlaying = false;
+
+        // The rebirth: the demon lord's rebirth level rises to the level the run was played at.
+        MWRebirthInfo rebirth = GC.GetMWRebirthData(GC.current.eMawang);
+        if (rebirth.nRebirthLv < GC.current.nMWLevel)
+            rebirth.nRebirthLv = GC.current.nMWLevel;
+
+        // The run's monsters and rooms are offered to hand on, none marked yet.
+        GC.current.listSuccMonster.Clear();
+        GC.current.listSuccRoom.Clear();
+        for (int i = 0; i < listMonster.Count; i++)
+            listMonster[i].gameObject.SetActive(false);
+        for (int i = 0; i < listRoom.Count; i++)
+            listRoom[i].gameObject.SetActive(false);
+        if (GC.nMaxSuccessionMon > 0)
+        {
+            foreach (PlayerMonsterData data in GC.GetPlayerMonsterList())
+                UIMgr.NextItem(listMonster).InitItem(data);
+            foreach (PlayerAreaData data in GC.current.dictAreaBlueprint.Values)
+            {
+                if (data.eRoomID != RoomKey.eNone && data.eRoomID != RoomKey.eDarkRoad)
+                    UIMgr.NextItem(listRoom).InitItem(data);
+            }
+        }
         SaveManager.PlayerDataSave();
     }
 
@@ -49,6 +76,26 @@ public class PopupGameOver : UIMgr
     }
 
     ScrollItemGameOver NextLine => UIMgr.NextItem(listLine);
+
+    /// <summary>Marks the monster row to hand on (state 1), or unmarks it; up to GC.nMaxSuccessionMon.</summary>
+    public void OnClickSuccMonster(int nIdx)
+    {
+        listMonster[nIdx].SetState(Mark(GC.current.listSuccMonster, listMonster[nIdx].data));
+    }
+
+    /// <summary>As many rooms as monsters can be handed on.</summary>
+    public void OnClickSuccRoom(int nIdx)
+    {
+        listRoom[nIdx].SetState(Mark(GC.current.listSuccRoom, listRoom[nIdx].data));
+    }
+
+    static int Mark<T>(List<T> list, T data)
+    {
+        if (!list.Remove(data) && list.Count < GC.nMaxSuccessionMon)
+            list.Add(data);
+        SaveManager.PlayerDataSave();
+        return list.Contains(data) ? 1 : 0;
+    }
 
     bool bEnd;
 
