@@ -535,6 +535,9 @@ public partial class pageDefence : UIMgr
         //전투 화면으로 돌아가기
         GC.HealMawangByRate(1f);
         GC.AddInt(ValueKey.eBossBattle, 1);
+        // A boss beaten in a challenge run clears the challenge at its difficulty, when higher.
+        if (GC.isPlayingChallenge(GC.current.eChallengeBatteKey) && !GC.CheckChallengeBattleClear(GC.current.eChallengeBatteKey, GC.current.nChallengeBattleDiff))
+            GC.current.dictChallengeClear[GC.current.eChallengeBatteKey] = GC.current.nChallengeBattleDiff;
         GPGSMgr.single.CheckAchievement();
         GC.SetActionTree();
         ChangeScene("2_Defence", 1f, 2f, Color.black);

@@ -5,7 +5,8 @@ using CC;
 
 /// <summary>
 /// The title: Continue resumes the saved run; a new run picks a demon lord, then its level, and
-/// starts the run on the defence page.
+/// starts the run on the defence page. A challenge run is a new run that plays a challenge
+/// battle at one of its difficulties.
 /// </summary>
 public class pageTitle : UIMgr
 {
@@ -14,6 +15,13 @@ public class pageTitle : UIMgr
 
     public List<ScrollItemMawang> listMawangItem;
     public List<ScrollItemLvPick> listLvPickItem;
+    public ScrollItemMenu itemChallenge;
+    public List<ScrollItemMenu> listChallengeItem;
+
+    // The mode, challenge and difficulty of the run the level pick starts.
+    BattleMode eBattleMode = BattleMode.eNormal;
+    ChallengeBattleKey eChallengeKey;
+    int nChallengeDiff;
 
     protected override void Start()
     {
@@ -26,9 +34,12 @@ public class pageTitle : UIMgr
         itemContinue.interactable = SaveManager.isSavedRun;
         itemNewGame.Init(BData.GetStrings("TitleNewGame"));
         itemNewGame.interactable = true;
+        itemChallenge.Init(BData.GetStrings("PopupChallengeBattle"));
+        itemChallenge.interactable = true;
 
         HideItems(listMawangItem);
         HideItems(listLvPickItem);
+        HideItems(listChallengeItem);
     }
 
     static void HideItems<T>(List<T> list) where T : MonoBehaviour
@@ -55,6 +66,8 @@ public class pageTitle : UIMgr
     /// <summary>Lists every demon lord, locked until its rebirth item is bought.</summary>
     public void OnClickNewGame()
     {
+        eBattleMode = BattleMode.eNormal;
+        HideItems(listChallengeItem);
         HideItems(listMawangItem);
         foreach (MawangKey eKey in Enum.GetValues(typeof(MawangKey)))
         {
@@ -109,7 +122,39 @@ public class pageTitle : UIMgr
         }
 
         GC.StartNewRun(GC.current.eMawang, nLv);
+        GC.current.eBattleMode = eBattleMode;
+        if (eBattleMode == BattleMode.eChallenge)
+        {
+            GC.current.eChallengeBatteKey = eChallengeKey;
+            GC.current.nChallengeBattleDiff = nChallengeDiff;
+        }
         UIMgr.PlaySoundOneShot("Menu3D_pageStart");
         UIMgr.ChangeScene("2_Defence", 1f, 1f, Color.black);
+    }
+
+    /// <summary>Lists each challenge battle at each difficulty, one for each of its clear rewards.</summary>
+    public void OnClickChallenge()
+    {
+        HideItems(listMawangItem);
+        HideItems(listLvPickItem);
+        HideItems(listChallengeItem);
+        foreach (ChallengeBattleKey eKey in Enum.GetValues(typeof(ChallengeBattleKey)))
+        {
+            for (int nDiff = 0; nDiff < BData.GetChallengeBattle(eKey).listRewardCnt.Count; nDiff++)
+            {
+                ScrollItemMenu item = NextItem(listChallengeItem);
+                item.Init(BData.GetStrings(eKey.ToString()) + " Lv." + nDiff);
+                item.gameObject.SetActive(true);
+            }
+        }
+    }
+
+    /// <summary>The challenge is played by the run that the demon lord and level picks start.</summary>
+    public void SelectChallenge(ChallengeBattleKey eKey, int nDiff)
+    {
+        OnClickNewGame();
+        eBattleMode = BattleMode.eChallenge;
+        eChallengeKey = eKey;
+        nChallengeDiff = nDiff;
     }
 }

@@ -3,7 +3,7 @@ using CC;
 using UnityEngine;
 using Xunit;
 
-/// <summary>What one run leaves to the next: the rebirth level and succession.</summary>
+/// <summary>What one run leaves to the next: the rebirth level, succession, challenge clears.</summary>
 public class ProgressionTests
 {
     static pageDefence page => pageDefence.obj;
@@ -78,6 +78,33 @@ public class ProgressionTests
         popup.OnClickClose();
         game.Wait(0.5f);
         Assert.Equal(UIActionType.eMonsterSet, GC.eDungeonUIType);
+        game.NoError();
+    }
+
+    [Fact]
+    public void AChallengePickedOnTheTitleIsPlayedAndItsBossWinRecordsTheClear()
+    {
+        var game = new Game("1_Title");
+        var title = game.Page<pageTitle>();
+        game.Wait(0.1f);
+        title.OnClickChallenge();
+        var rows = title.listChallengeItem.Where(i => i.gameObject.activeSelf).Select(i => i.textName.text).ToList();
+        Assert.Equal(15, rows.Count);
+        Assert.Equal("Unknown Fate Lv.2", rows.Last());
+
+        title.SelectChallenge(ChallengeBattleKey.eUnknownFate, 1);
+        title.SelectMawang(MawangKey.eMWTest);
+        title.SelectLevel(1);
+        game.Wait(3f);
+        // The unknown fate hides the tree past the next row.
+        page.actionTreeCanvas.InitActionTree(true);
+        Assert.All(page.actionTreeCanvas.listCard.Where(c => c.gameObject.activeSelf && c.nY > 0), c => Assert.Equal("???", c.textName.text));
+        Assert.DoesNotContain(page.actionTreeCanvas.listCard.Where(c => c.gameObject.activeSelf && c.nY == 0), c => c.textName.text == "???");
+
+        page.SettingUI(UIActionType.eEndBossBattle);
+        game.Wait(3f);
+        Assert.True(GC.CheckChallengeBattleClear(ChallengeBattleKey.eUnknownFate, 1));
+        Assert.False(GC.CheckChallengeBattleClear(ChallengeBattleKey.eUnknownFate, 2));
         game.NoError();
     }
 }
