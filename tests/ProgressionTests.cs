@@ -32,8 +32,7 @@ public class ProgressionTests
         Assert.Equal(2, GC.current.nMWLevel);
         // The power bar shows each power whose level the rebirth level reaches: Obey now.
         page.RefreshPower();
-        Assert.Equal("Whip", page.listPower[0].txtName.text);
-        Assert.Equal(BData.GetPower(PowerKey.eObey).nMinLevel, GC.GetMWRebirthData(MawangKey.eMWTest).nRebirthLv);
+        Assert.Equal("Obey", page.listPower[1].txtName.text);
         game.NoError();
     }
 
