@@ -328,6 +328,7 @@ public partial class pageDefence : UIMgr {
 
     public void BackBattleReward() {
         UIMgr.PlaySoundOneShot("Pickup&Clicks114_btClick");
+        itemBattleRewardPick.GiveBack();
         SettingUI(UIActionType.eBattleResult, true);
     }
 

@@ -59,12 +59,21 @@ public class ScrollItemBattleReward : MonoBehaviour
                 break;
             case ItemType.eRareRelics:
                 GC.listCardSelector.Add("eRareRelic,3");
+                page.itemBattleRewardPick = this;
                 page.SettingUI(UIActionType.eCardSelector);
                 break;
             case ItemType.eBattleReward:
                 GC.listCardSelector.Add("eBattleReward,3");
+                page.itemBattleRewardPick = this;
                 page.SettingUI(UIActionType.eCardSelector);
                 break;
         }
+    }
+
+    /// <summary>Nothing was picked: the reward waits in the list again.</summary>
+    public void GiveBack()
+    {
+        GC.listBattleReward.Add(eType);
+        gameObject.SetActive(true);
     }
 }

@@ -629,6 +629,12 @@ public partial class pageDefence : UIMgr
         // Builds the reward list before the animation starts. Any animation still running from an
         // earlier result is stopped first, so two runs never write the same texts at once.
         InitBattleRewardUI();
+        // The rows of the monsters' and the rooms' exp, in place of the last result's rows.
+        for (int n = 0; n < listBattleResultItem.Count; n++)
+        {
+            listBattleResultItem[n].gameObject.SetActive(false);
+        }
+        BattleResultOn(0f);
         if(crBattleResultAni!= null)
         {
             StopCoroutine(crBattleResultAni);

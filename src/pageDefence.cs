@@ -292,6 +292,9 @@ public partial class pageDefence : UIMgr {
 	public Text textBattleResultRelicGiveUp;
 	public Image imgBattleResultMWSym;
 	public List<ScrollItemBattleReward> listBattleRewardItem;
+	// The reward whose card pick is open; Back from the pick gives it back.
+	[HideInInspector]
+	public ScrollItemBattleReward itemBattleRewardPick;
 
 	Coroutine crBattleResultAni;
 

@@ -17,7 +17,7 @@ public class BattleTests
     // options, lets Auto Place put the goblins, and picks the battle card at the start of the tree.
     static Game ToBattle(TaskKey eKind, int nMonster, params (int x, int y, RoomKey eRoom)[] arrRoom) => ToBattle(eKind, nMonster, null, arrRoom);
 
-    static Game ToBattle(TaskKey eKind, int nMonster, System.Action setup, params (int x, int y, RoomKey eRoom)[] arrRoom)
+    internal static Game ToBattle(TaskKey eKind, int nMonster, System.Action setup, params (int x, int y, RoomKey eRoom)[] arrRoom)
     {
         Random.InitState(3);
         var game = Game.NewRun();
@@ -41,7 +41,7 @@ public class BattleTests
         return game;
     }
 
-    static bool InBattle => GC.eDungeonUIType == UIActionType.eBattle && UIMgr.focused == page;
+    internal static bool InBattle => GC.eDungeonUIType == UIActionType.eBattle && UIMgr.focused == page;
 
     // Once a second the player taps the background, which whips the hero nearest the demon lord;
     // the screen texts seen meanwhile are kept.
