@@ -26,7 +26,6 @@ namespace CC
         eStartOptionRelic,
         eStartOptionTrap,
         eStartOptionRoom,
-        eStartOptionEquip,
         eStartOptionAmber,
         eStartOptionMW
     }

@@ -624,7 +624,8 @@ public partial class pageDefence : UIMgr
                 this.RefreshDungeon();
                 this.NextScene(true);
                 // Started after NextScene so the placed rooms and monsters are shown again.
-                this.StartCoroutine(this.ViewBatchRoomMonster(true));
+                // No rollback: NextScene goes on to the tree.
+                this.StartCoroutine(this.ViewBatchRoomMonster(false));
                 break;
             case CardCmd.eRoomDestroyItem:
                 if (this.objSeleItem == null)

@@ -564,7 +564,9 @@ public partial class pageDefence : UIMgr
         // The save repeats with the card-tree type in place.
         SaveData();
       }
-      else
+      // A choice that opened its own screen (room building, monster placement, a card list) goes
+      // on from that screen's end.
+      else if (GC.eDungeonUIType == UIActionType.eActionEvent)
       {
         NextScene();
       }

@@ -371,7 +371,8 @@ public partial class pageDefence : UIMgr
 
                         RefreshDungeon();
                         // Runs after RefreshDungeon so the coroutine sees the changed rooms.
-                        StartCoroutine(ViewBatchRoomMonster(true));
+                        // No rollback: the finished event goes on to the tree.
+                        StartCoroutine(ViewBatchRoomMonster(false));
                     }
                     break;
                 // 던전에 배치된 방을 파괴

@@ -15,7 +15,7 @@ public class EventStoreTests
 
     // The player picks a card of the next row of the tree, made eKey, and takes it; a seed set
     // just before the take fixes its rolls.
-    static void Pick(Game game, TaskKey eKey, int nSeed = -1)
+    internal static void Pick(Game game, TaskKey eKey, int nSeed = -1)
     {
         int y = GC.nNowTaskTreeY + 1;
         GC.current.eTaskTree[0, y] = eKey;
@@ -30,7 +30,7 @@ public class EventStoreTests
     static int Seed(Func<bool> draw) => Enumerable.Range(0, 1000).First(s => { Random.InitState(s); return draw(); });
 
     // A room built on an empty area of the dungeon.
-    static long Build(RoomKey eKey)
+    internal static long Build(RoomKey eKey)
     {
         long uID = GC.current.dictAreaBlueprint.Values.First(a => a.eRoomID == RoomKey.eNone).uID;
         GC.CreateNewPlayerRoom(uID, GC.GetNewPlayerRoom(eKey));
@@ -58,7 +58,7 @@ public class EventStoreTests
     static ScrollItemActionStore StoreItem(ActionStoreKey eKey) =>
         page.listStoreCard.First(c => c.gameObject.activeSelf && c.data.eKey == eKey);
 
-    static void Buy(Game game, ActionStoreKey eKey)
+    internal static void Buy(Game game, ActionStoreKey eKey)
     {
         StoreItem(eKey).OnClick();
         page.BuyStoreItem();

@@ -20,6 +20,15 @@ public class ScreenTests
         return game;
     }
 
+    // The event the run stopped on opens on the next row's event card.
+    static Game ToEvent(EventKey eKey)
+    {
+        var game = Game.ToTree();
+        GC.current.eLastActionEventKey = eKey;
+        EventStoreTests.Pick(game, TaskKey.eEvent);
+        return game;
+    }
+
     [Fact]
     public void TheBattleResultListsTheMonstersAndTheRoomsThatGotExp()
     {
@@ -44,5 +53,54 @@ public class ScreenTests
         Assert.Equal(new[] { ItemType.eBattleReward }, GC.listBattleReward);
         page.NextDay();
         Assert.Equal(BData.GetStrings("UI0115"), Assert.IsType<MsgBox>(UIMgr.focused).textMsg.text);
+    }
+
+    [Fact]
+    public void ARoomAnEventGivesIsBuiltWhereThePlayerPutsIt()
+    {
+        var game = ToEvent(EventKey.eHotSpring);
+        page.listEventItem[2].OnClick();                        // "Turn it into a lounge."
+        game.Wait(2f);
+        Assert.Equal(UIActionType.eDungeonSet, GC.eDungeonUIType);
+        Assert.True(page.goUIDungeonSet.activeSelf);
+
+        page.dictArea[2].OnMouseUpAsButton();
+        page.OnDungeonRoomSet();
+        game.Wait(3f);
+        Assert.Equal(RoomKey.eLounge, GC.GetPlayerAreaData(2).eRoomID);
+        Assert.Empty(GC.listDungeonSetData);
+        Assert.Equal(UIActionType.eActionCardTree, GC.eDungeonUIType);
+    }
+
+    [Theory]
+    [InlineData(0)]     // "Rebuild a room of your choice.": the player picks the room.
+    [InlineData(1)]     // "Let him rebuild as he likes."
+    public void TheArchitectsRebuildEndsOnTheTree(int nChoice)
+    {
+        var game = ToEvent(EventKey.eArchitect);
+        EventStoreTests.Build(RoomKey.ePrison);
+        page.listEventItem[nChoice].OnClick();
+        game.Wait(0.5f);
+        if (nChoice == 0)
+        {
+            page.listPlayerCardItem.First(c => c.gameObject.activeSelf).OnClick();
+            page.OnSelectCard();
+        }
+        game.Wait(3f);
+        Assert.Equal(UIActionType.eActionCardTree, GC.eDungeonUIType);
+        Assert.True(page.actionTreeCanvas.gameObject.activeSelf);
+        Assert.False(page.goUIActionEvent.activeSelf);
+    }
+
+    [Fact]
+    public void NoStartOptionLeavesACardPickBehind()
+    {
+        Game.NewRun();
+        foreach (StartOptionData data in System.Enum.GetValues<EventKey>().Select(BData.GetStartOption).Where(d => d != null))
+        {
+            page.InitStartOptionEvnet(new List<StartOptionData> { data });
+            page.listEventItem[0].OnClick();
+            Assert.Empty(GC.listCardSelector);
+        }
     }
 }
