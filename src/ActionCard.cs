@@ -92,6 +92,7 @@ public class ActionCard : MonoBehaviour
                 break;
             case CardCmd.eRoomExchange:
                 page.SettingUI(UIActionType.eRoomExchange);
+                page.dictSelectRoomExchange.Clear();
                 page.RefreshRoomExchange();
                 break;
 

@@ -157,9 +157,9 @@ public class Area : MonoBehaviour
     }
 
     /// <summary>
-    /// The cell tapped. The build, room upgrade and room exchange screens take the area; while
-    /// monsters are placed, the picked monster goes into this cell's room when it has a free slot
-    /// (a placed monster tapped goes back, see Unit.OnMouseUpAsButton).
+    /// The cell tapped. The build, room upgrade, room exchange and room special modification
+    /// screens take the area; while monsters are placed, the picked monster goes into this cell's
+    /// room when it has a free slot (a placed monster tapped goes back, see Unit.OnMouseUpAsButton).
     /// </summary>
     public void OnMouseUpAsButton()
     {
@@ -174,6 +174,10 @@ public class Area : MonoBehaviour
                 break;
             case CC.UIActionType.eRoomExchange:
                 page.SelectExchangeRoom(uAreaUID);
+                break;
+            case CC.UIActionType.eRoomSpecialModi:
+                if (scRoom != null)
+                    page.SelectSpecialModiMaterial(uAreaUID);
                 break;
             case CC.UIActionType.eMonsterSet:
                 List<pageDefence.MonsterDataAddBattleStat> list = page.listUnLocationMonstersAddBattleStat;

@@ -511,8 +511,8 @@ public class ScrollItemCard : MonoBehaviour
         rtPopup = null;
         strTooltip = string.Empty;
         rtTransform.localScale = Vector3.one * fScale;
-        // The frame follows the click state the card already has.
-        isClick = bClickFlag;
+        // A card shown again, in this list or another, starts unpicked.
+        isClick = false;
     }
 
     void ShowRoom(RoomKey eKey, int nLevel, bool bUpgrade)

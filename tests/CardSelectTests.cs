@@ -12,17 +12,17 @@ public class CardSelectTests
     static pageDefence Page => pageDefence.obj;
 
     /// <summary>The cards of the offer on screen.</summary>
-    static List<ScrollItemCard> Offer() =>
+    internal static List<ScrollItemCard> Offer() =>
         Page.listCardSelectItem.Select(g => g.GetComponent<ScrollItemCard>()).ToList();
 
     static List<string> ActionNames() =>
         Page.listCardSelectItem.Select(g => g.GetComponent<ActionCard>().textName.text).ToList();
 
-    static List<ScrollItemCard> Shown(List<ScrollItemCard> list) =>
+    internal static List<ScrollItemCard> Shown(List<ScrollItemCard> list) =>
         list.Where(c => c.gameObject.activeSelf).ToList();
 
     /// <summary>Queues an offer ("eRoom,3") and opens the selector on it.</summary>
-    static void Queue(Game game, string strOffer)
+    internal static void Queue(Game game, string strOffer)
     {
         GC.listCardSelector.Add(strOffer);
         Page.SettingUI(UIActionType.eCardSelector);

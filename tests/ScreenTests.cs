@@ -103,4 +103,65 @@ public class ScreenTests
             Assert.Empty(GC.listCardSelector);
         }
     }
+
+    [Fact]
+    public void TappedRoomsAreTheRoomSpecialModificationsMaterials()
+    {
+        var game = Game.ToTree();
+        long r1 = EventStoreTests.Build(RoomKey.ePrison), r2 = EventStoreTests.Build(RoomKey.ePrison);
+        GC.nGold = 150;
+        EventStoreTests.Pick(game, TaskKey.eDealer);
+        EventStoreTests.Buy(game, ActionStoreKey.eRoomModi);
+        game.Wait(2f);
+        page.listSpecialModiList.First(r => r.gameObject.activeSelf && r.itemMain.eRoomKey == RoomKey.ePrisonUpg1).OnClick();
+        page.InitSpecialModiRoomMake();
+
+        page.dictArea[r1].OnMouseUpAsButton();
+        page.dictArea[r2].OnMouseUpAsButton();
+        page.StartSpecialModi();
+        game.Wait(4f);
+        Assert.Equal(RoomKey.ePrisonUpg1, GC.listDungeonSetData.Last().eRoomID);
+        Assert.Equal(RoomKey.eNone, GC.GetPlayerAreaData(r1).eRoomID);
+    }
+
+    [Fact]
+    public void ASecondRoomExchangeStartsWithNoPicks()
+    {
+        var game = Game.ToTree();
+        long r1 = EventStoreTests.Build(RoomKey.ePrison), r2 = EventStoreTests.Build(RoomKey.eArena);
+        GC.current.dictRebirthStore[ValueKey.eRebirthPack1] = new PlayerRebirthStoreData { dictDetail = { [ValueKey.eRoomExchange] = 1 } };
+        for (int i = 0; i < 2; i++)
+        {
+            page.LoadActionCard(TaskKey.eDungeon);
+            game.Wait(1f);
+            page.listCardSelectItem.Select(g => g.GetComponent<ActionCard>()).First(c => c.eCmd == CardCmd.eRoomExchange).OnClick();
+            Assert.False(page.goExchangeRoom.activeSelf);
+            foreach (long uID in new[] { r1, r2 })
+            {
+                page.dictArea[uID].OnMouseUpAsButton();
+                page.SaveExchangeRoom();
+            }
+            page.StartExchangeRoom();
+            game.Wait(3f);
+        }
+        Assert.Equal(RoomKey.ePrison, GC.GetPlayerAreaData(r1).eRoomID);
+    }
+
+    [Fact]
+    public void ASecondCompareListTakesTheFirstTap()
+    {
+        var game = Game.NewRun();
+        for (int i = 0; i < 2; i++)
+        {
+            CardSelectTests.Queue(game, "eEquipment,3");
+            CardSelectTests.Offer()[0].OnClick();
+            page.OnSelectCard();
+            ScrollItemCard mw = CardSelectTests.Shown(page.listMWComposeMon)[0];
+            mw.OnClick();
+            Assert.True(mw.isClick);
+            Assert.True(page.goMWComposeConfirm.activeSelf);
+            page.OnSelectCard();
+            game.Wait(2f);
+        }
+    }
 }
