@@ -17,12 +17,16 @@ public partial class GC : MonoBehaviour {
     #region Run values
 
     /// <summary>
-    /// Gold never goes below 0.
+    /// Gold never goes below 0. The defence page's top bar shows it as it changes.
     /// </summary>
     public static long nGold
     {
         get { return current.nGold; }
-        set { current.nGold = value < 0 ? 0 : value; }
+        set
+        {
+            current.nGold = value < 0 ? 0 : value;
+            if (pageDefence.obj != null) pageDefence.obj.textGoldText.text = nRefGold.ToString("N0");
+        }
     }
     public static long nRefGold { get { return current.nGold; } }
 
@@ -455,7 +459,8 @@ public partial class GC : MonoBehaviour {
     }
 
     /// <summary>
-    /// A repeatable relic counts up; any other one is held once.
+    /// A repeatable relic counts up; any other one is held once. A life potion heals the demon
+    /// lord and a little coin gives gold, each time one is taken.
     /// </summary>
     public static void AddRelic(CC.RelicKey eKey)
     {
@@ -463,6 +468,13 @@ public partial class GC : MonoBehaviour {
             current.dictRelic[eKey] = GetRelicCount(eKey) + 1;
         else
             current.dictRelic[eKey] = 1;
+        if (eKey == CC.RelicKey.eLifePotion)
+        {
+            HealMawangByRate(BData.GetRelic(eKey).fValue01);
+            if (pageDefence.obj != null) pageDefence.obj.RefreshTopMWHP();
+        }
+        else if (eKey == CC.RelicKey.eLittleCoin)
+            nGold += (long)BData.GetRelic(eKey).fValue01;
     }
 
     public static void AddRandomRelic()
@@ -546,7 +558,7 @@ public partial class GC : MonoBehaviour {
     /// <summary>
     /// Data texts carry [V1], [V2] (values) and [V1P], [V2P] (as percentages).
     /// </summary>
-    static string FillValues(string str, float fValue1, float fValue2, float fValue3 = 0f)
+    public static string FillValues(string str, float fValue1, float fValue2, float fValue3 = 0f)
     {
         return str.Replace("[V1P]", fValue1.ToString("P0")).Replace("[V2P]", fValue2.ToString("P0"))
             .Replace("[V1]", fValue1.ToString("0.##")).Replace("[V2]", fValue2.ToString("0.##")).Replace("[V3]", fValue3.ToString("0.##"));

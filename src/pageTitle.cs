@@ -92,7 +92,7 @@ public class pageTitle : UIMgr
                 if (perk.eMawang == eKey && perk.nLevel == nLv)
                 {
                     strTitle = perk.strName;
-                    strDesc = perk.strDesc;
+                    strDesc = GC.FillValues(perk.strDesc, perk.fValue01, perk.fValue02);
                 }
             }
             NextItem(listLvPickItem).InitPick(nLv, strTitle, strDesc);

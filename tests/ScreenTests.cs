@@ -164,4 +164,47 @@ public class ScreenTests
             game.Wait(2f);
         }
     }
+
+    [Fact]
+    public void TheTopBarShowsTheGoldLeftAfterAPurchase()
+    {
+        var game = Game.ToTree();
+        EventStoreTests.Pick(game, TaskKey.eDealer);
+        long nGold = GC.nGold;
+        EventStoreTests.Buy(game, ActionStoreKey.eBuildPack);
+        Assert.True(GC.nGold < nGold);
+        Assert.Equal(GC.nRefGold.ToString("N0"), page.textGoldText.text);
+    }
+
+    [Fact]
+    public void ALifePotionHealsAndALittleCoinGivesGoldEachTimeOneIsTaken()
+    {
+        var game = Game.ToTree();
+        GC.current.fMWHP = 10;
+        long nGold = GC.nGold;
+        foreach (RelicKey eKey in new[] { RelicKey.eLifePotion, RelicKey.eLittleCoin, RelicKey.eLittleCoin })
+        {
+            CardSelectTests.Queue(game, "eRelic,3");
+            ScrollItemCard card = CardSelectTests.Offer()[0];
+            card.InitRelicCard(CardCmd.eRelic, eKey);           // the relic offered
+            card.OnClick();
+            page.OnSelectCard();
+            game.Wait(3f);
+        }
+        Assert.Equal("40/100", page.textMawangHP.text);        // 10 and 30% of 100
+        Assert.Equal(nGold + 100, GC.nGold);
+    }
+
+    [Fact]
+    public void TheTitlesLevelRowsShowTheirValues()
+    {
+        var game = new Game("1_Title");
+        var title = game.Page<pageTitle>();
+        game.Wait(0.1f);
+        title.OnClickNewGame();
+        title.SelectMawang(MawangKey.eMWTest);
+        var descs = title.listLvPickItem.Where(i => i.gameObject.activeSelf).Select(i => i.txtDesc.text).ToList();
+        Assert.Contains("{Obey} also gives 1 [Charm].", descs);
+        Assert.Contains("{Whip} has a " + 0.3f.ToString("P0") + " chance to give the demon lord [Haste].", descs);
+    }
 }
