@@ -16,8 +16,7 @@ public class PopupBattleInfo : UIMgr
         base.Start();
         textTitle.text = BData.GetStrings(gameObject.name);
 
-        for (int i = 0; i < listItem.Count; i++)
-            listItem[i].gameObject.SetActive(false);
+        HideItems(listItem);
 
         List<KillData> listKill = pageDefence.obj.listKill;
         // A unit's level counts from 0; it is shown from 1, as on the monster cards.

@@ -76,8 +76,7 @@ public class PopupCardAnimation : UIMgr
             }
             yield return null;
         }
-        for (int i = 0; i < list.Count; i++)
-            list[i].gameObject.SetActive(false);
+        HideItems(list);
     }
 
     /// <summary>After fDelay seconds the gold (eGold) or souls (eSoul) gained count up to nAmount.</summary>

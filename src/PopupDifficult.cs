@@ -21,8 +21,7 @@ public class PopupDifficult : UIMgr
         textLevel.text = "Lv." + nDifficult;
         textExp.text = "exp x" + GC.GetDifficultExp(nDifficult).ToString("0.##");
 
-        for (int i = 0; i < listHeroUpgrade.Count; i++)
-            listHeroUpgrade[i].gameObject.SetActive(false);
+        HideItems(listHeroUpgrade);
 
         goHeroUpgrade.SetActive(bHasHeroUpgrade);
         if (!bHasHeroUpgrade)

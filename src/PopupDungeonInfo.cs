@@ -18,8 +18,7 @@ public class PopupDungeonInfo : UIMgr
         textTitle.text = BData.GetStrings(gameObject.name);
         textSoul.text = BData.GetStrings("eSoul") + " " + GC.uRefSoul.ToString("N0") + "/" + GC.nDungeonMaxSoul.ToString("N0");
 
-        for (int i = 0; i < listItem.Count; i++)
-            listItem[i].gameObject.SetActive(false);
+        HideItems(listItem);
 
         foreach (PlayerAreaData data in GC.current.dictAreaBlueprint.Values)
         {

@@ -25,8 +25,7 @@ public class PopupGameOver : UIMgr
     {
         textTitle.text = BData.GetStrings(bClear ? "ui_gameover_clear" : gameObject.name);
 
-        for (int i = 0; i < listLine.Count; i++)
-            listLine[i].gameObject.SetActive(false);
+        HideItems(listLine);
 
         // A point for each day and each grade of monster awakened or hero corrupted, five for
         // each boss battle; the difficulty adds its exp factor on top.
@@ -51,10 +50,8 @@ public class PopupGameOver : UIMgr
         // The run's monsters and rooms are offered to hand on, none marked yet.
         GC.current.listSuccMonster.Clear();
         GC.current.listSuccRoom.Clear();
-        for (int i = 0; i < listMonster.Count; i++)
-            listMonster[i].gameObject.SetActive(false);
-        for (int i = 0; i < listRoom.Count; i++)
-            listRoom[i].gameObject.SetActive(false);
+        HideItems(listMonster);
+        HideItems(listRoom);
         if (GC.nMaxSuccessionMon > 0)
         {
             foreach (PlayerMonsterData data in GC.GetPlayerMonsterList())

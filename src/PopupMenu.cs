@@ -27,8 +27,7 @@ public class PopupMenu : UIMgr
 
     void RefreshList()
     {
-        for (int i = 0; i < listItem.Count; i++)
-            listItem[i].gameObject.SetActive(false);
+        HideItems(listItem);
 
         for (int i = 0; i < arrOption.Length; i++)
         {

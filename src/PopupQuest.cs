@@ -15,8 +15,7 @@ public class PopupQuest : UIMgr
         base.Start();
         textTitle.text = BData.GetStrings(gameObject.name);
 
-        for (int i = 0; i < listItem.Count; i++)
-            listItem[i].gameObject.SetActive(false);
+        HideItems(listItem);
 
         foreach (QuestData quest in BData.dictQuest.Values)
             UIMgr.NextItem(listItem).Init(quest);

@@ -34,8 +34,7 @@ public class PopupRebirthStore : UIMgr
 
     void RefreshList()
     {
-        for (int i = 0; i < listItem.Count; i++)
-            listItem[i].gameObject.SetActive(false);
+        HideItems(listItem);
 
         for (int i = 0; i < BData.listRebirthStorePack.Count; i++)
             NextItem.InitItem(BData.listRebirthStorePack[i]);

@@ -17,8 +17,7 @@ public class PopupRecipe : UIMgr
         base.Start();
         textTitle.text = BData.GetStrings(gameObject.name);
 
-        for (int i = 0; i < listItem.Count; i++)
-            listItem[i].gameObject.SetActive(false);
+        HideItems(listItem);
 
         Dictionary<short, int> dictHaveUnit = GC.GetPlayerMonsterCountBySID();
         for (int i = 0; i < BData.listSpecialModiMonster.Count; i++)

@@ -17,10 +17,8 @@ public class PopupSuccession : UIMgr
         base.Start();
         textTitle.text = BData.GetStrings(gameObject.name);
 
-        for (int i = 0; i < listRoom.Count; i++)
-            listRoom[i].gameObject.SetActive(false);
-        for (int i = 0; i < listMonster.Count; i++)
-            listMonster[i].gameObject.SetActive(false);
+        HideItems(listRoom);
+        HideItems(listMonster);
 
         // State 1 marks each of them as handed on.
         for (int i = 0; i < GC.current.listSuccRoom.Count; i++)

@@ -25,8 +25,7 @@ public class PopupTortureTool : UIMgr
         base.Start();
         textTitle.text = BData.GetStrings(gameObject.name);
 
-        for (int i = 0; i < listItem.Count; i++)
-            listItem[i].gameObject.SetActive(false);
+        HideItems(listItem);
 
         List<TortureToolKey> listTool = new List<TortureToolKey>();
         listTool.AddRange(BData.listBasicTortureTool);

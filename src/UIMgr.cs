@@ -137,6 +137,13 @@ public class UIMgr : MonoBehaviour
         return item;
     }
 
+    /// <summary>Hides every item of the list, for NextItem to hand them out again.</summary>
+    public static void HideItems<T>(List<T> list) where T : MonoBehaviour
+    {
+        for (int i = 0; i < list.Count; i++)
+            list[i].gameObject.SetActive(false);
+    }
+
     /// <summary>The sound and fade objects live across scene changes, made on first use.</summary>
     static GameObject GetShared(string strName)
     {

@@ -630,10 +630,7 @@ public partial class pageDefence : UIMgr
         // earlier result is stopped first, so two runs never write the same texts at once.
         InitBattleRewardUI();
         // The rows of the monsters' and the rooms' exp, in place of the last result's rows.
-        for (int n = 0; n < listBattleResultItem.Count; n++)
-        {
-            listBattleResultItem[n].gameObject.SetActive(false);
-        }
+        HideItems(listBattleResultItem);
         BattleResultOn(0f);
         if(crBattleResultAni!= null)
         {

@@ -42,12 +42,6 @@ public class pageTitle : UIMgr
         HideItems(listChallengeItem);
     }
 
-    static void HideItems<T>(List<T> list) where T : MonoBehaviour
-    {
-        for (int i = 0; i < list.Count; i++)
-            list[i].gameObject.SetActive(false);
-    }
-
     public void OnClickContinue()
     {
         if (!itemContinue.interactable)

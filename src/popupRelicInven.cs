@@ -35,8 +35,7 @@ public class popupRelicInven : UIMgr
         base.Start();
         textTitle.text = BData.GetStrings(gameObject.name);
 
-        for (int i = 0; i < listRelic.Count; i++)
-            listRelic[i].gameObject.SetActive(false);
+        HideItems(listRelic);
 
         foreach (RelicKey eKey in GC.current.dictRelic.Keys)
         {
