@@ -173,7 +173,9 @@ public class Area : MonoBehaviour
                 page.SelectRoomUpgrade(uAreaUID);
                 break;
             case CC.UIActionType.eRoomExchange:
-                page.SelectExchangeRoom(uAreaUID);
+                // The demon lord's room is never exchanged; RefreshRoomExchange leaves it unmarked.
+                if (GC.GetPlayerAreaData(uAreaUID).eRoomID != CC.RoomKey.eDarkRoad)
+                    page.SelectExchangeRoom(uAreaUID);
                 break;
             case CC.UIActionType.eRoomSpecialModi:
                 if (scRoom != null)

@@ -42,7 +42,11 @@ public partial class GC : MonoBehaviour {
     public static long uSoul
     {
         get { return current.uSoul; }
-        set { current.uSoul = value < 0 ? 0 : (value > nDungeonMaxSoul ? nDungeonMaxSoul : value); }
+        set
+        {
+            current.uSoul = value < 0 ? 0 : (value > nDungeonMaxSoul ? nDungeonMaxSoul : value);
+            if (pageDefence.obj != null) pageDefence.obj.textSoulText.text = uRefSoul.ToString("N0") + "/" + nDungeonMaxSoul.ToString("N0");
+        }
     }
     public static long uRefSoul { get { return current.uSoul; } }
 

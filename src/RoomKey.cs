@@ -2,6 +2,8 @@ namespace CC
 {
     public enum RoomKey
     {
+        // 0 is the demon lord's own room; eNone marks an empty area.
+        eDarkRoad,
         eNone,
         eAbsolute,
         eAltar,
@@ -13,7 +15,6 @@ namespace CC
         eBarrier,
         eBattle,
         eCemetery,
-        eDarkRoad,
         eDarkVeil,
         eDoubleGiant,
         eEntrance,

@@ -30,7 +30,7 @@ public class ScrollItemBattleResult : MonoBehaviour
             PlayerAreaData data = GC.GetPlayerAreaData(listAreaUID[i]);
             if (data.eRoomID == RoomKey.eNone)
                 continue;
-            strList += (strList.Length > 0 ? "\n" : string.Empty) + BData.GetRoom(data.eRoomID).strName + " Lv." + (data.nLevel + 1);
+            strList += (strList.Length > 0 ? "\n" : string.Empty) + BData.GetRoom(data.eRoomID).strName + " Lv." + data.nLevel;
         }
         Show(eType, strList, nExp);
     }

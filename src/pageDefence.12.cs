@@ -573,7 +573,7 @@ public partial class pageDefence : UIMgr
         for (int n = 0; n < keyList.Count; n++)
         {
             CC.PlayerAreaData dataAD = GC.GetPlayerAreaData(keyList[n]);
-            // Areas with room ID 0 get no room experience.
+            // The demon lord's room (value 0) gets no room experience.
             if (dataAD.eRoomID == 0)
                 continue;
             GC.AddExpPlayerRoom(dataAD, uCalcRoomExp);

@@ -295,8 +295,8 @@ public partial class pageDefence : UIMgr
 
                             for (int j = 0; j < listAreaData.Count; j++)
                             {
-                                // Both eNone and the zero value count as an empty slot. Only
-                                // usable rooms can be sealed.
+                                // Empty areas (eNone) and the demon lord's room (value 0) are
+                                // skipped. Only usable rooms can be sealed.
                                 if (listAreaData[j].eRoomID != RoomKey.eNone && listAreaData[j].eRoomID != 0 && listAreaData[j].isUsable == true)
                                 {
                                     listIndex.Add(listAreaData[j].uID);

@@ -98,8 +98,8 @@ public class pageTitle : UIMgr
             {
                 if (perk.eMawang == eKey && perk.nLevel == nLv)
                 {
-                    strTitle = perk.strName;
-                    strDesc = GC.FillValues(perk.strDesc, perk.fValue01, perk.fValue02);
+                    strTitle += (strTitle.Length > 0 ? ", " : string.Empty) + perk.strName;
+                    strDesc += (strDesc.Length > 0 ? "\n" : string.Empty) + GC.FillValues(perk.strDesc, perk.fValue01, perk.fValue02);
                 }
             }
             NextItem(listLvPickItem).InitPick(nLv, strTitle, strDesc);

@@ -324,6 +324,8 @@ public class DungeonTests
         DungeonCard(CardCmd.eRoomExchange);
         Assert.True(page.goUIRoomExchange.activeSelf);
         Assert.False(page.goExchangeRoom.activeSelf);
+        Tap(GC.current.dictAreaBlueprint.Values.First(a => a.eRoomID == RoomKey.eDarkRoad).uID);
+        Assert.False(page.goSaveExchangeRoom.activeSelf);       // the demon lord's room stays out
 
         Tap(2);
         Assert.Equal("Battle Room+", page.itemLeftCard.textName.text);

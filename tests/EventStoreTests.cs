@@ -428,6 +428,16 @@ public class EventStoreTests
     }
 
     [Fact]
+    public void TheTopBarShowsTheSoulsAnAwakeningLeaves()
+    {
+        Game.ToTree();
+        Build(RoomKey.eAltar);
+        GC.uSoul = 27;
+        page.OnConsciousness(GC.GetPlayerMonster(Monster(1)));  // 10 souls
+        Assert.Equal("17/" + GC.nDungeonMaxSoul, page.textSoulText.text);
+    }
+
+    [Fact]
     public void SacrificeCountsOnlyThePickedPrisonersAndAsksBeforeSoulIsLost()
     {
         var game = Game.ToTree();

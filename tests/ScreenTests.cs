@@ -36,7 +36,7 @@ public class ScreenTests
         var rows = page.listBattleResultItem.Where(r => r.gameObject.activeSelf).ToList();
         Assert.Equal(new[] { BData.GetStrings("UI0012"), BData.GetStrings("UI0065") }, rows.Select(r => r.textTitle.text));
         Assert.Equal("Lilith Lv." + (GC.current.dataMW.nLevel + 1), rows[0].textList.text);
-        Assert.StartsWith(BData.GetRoom(RoomKey.eDarkRoad).strName + " Lv.", rows[1].textList.text);
+        Assert.Equal(BData.GetRoom(RoomKey.eDarkRoad).strName + " Lv.1", rows[1].textList.text);   // as its card shows it
     }
 
     [Fact]
@@ -90,6 +90,18 @@ public class ScreenTests
         Assert.Equal(UIActionType.eActionCardTree, GC.eDungeonUIType);
         Assert.True(page.actionTreeCanvas.gameObject.activeSelf);
         Assert.False(page.goUIActionEvent.activeSelf);
+    }
+
+    [Fact]
+    public void TheArchitectsRandomRebuildSparesTheDemonLordsRoomAndTheBattleStarts()
+    {
+        var game = ToEvent(EventKey.eArchitect);               // the demon lord's room stands alone
+        page.listEventItem[1].OnClick();                        // "Let him rebuild as he likes."
+        game.Wait(3f);
+        Assert.Equal(RoomKey.eDarkRoad, Assert.Single(GC.current.dictAreaBlueprint.Values, a => a.eRoomID != RoomKey.eNone).eRoomID);
+        EventStoreTests.Pick(game, TaskKey.eGeneralBattle);
+        game.Wait(2f);
+        Assert.True(BattleTests.InBattle);
     }
 
     [Fact]
@@ -206,5 +218,8 @@ public class ScreenTests
         var descs = title.listLvPickItem.Where(i => i.gameObject.activeSelf).Select(i => i.txtDesc.text).ToList();
         Assert.Contains("{Obey} also gives 1 [Charm].", descs);
         Assert.Contains("{Whip} has a " + 0.3f.ToString("P0") + " chance to give the demon lord [Haste].", descs);
+        // Level 6 has two perks, and its row names both.
+        Assert.Equal("Loving Pain, Heartbreak", title.listLvPickItem.First(i => i.gameObject.activeSelf && i.nLv == 6).txtTitle.text);
+        Assert.Contains("{Whip} on a charmed hero heals the demon lord by 10.\nGaining [Charm] also gives 1 [Vulnerable].", descs);
     }
 }
