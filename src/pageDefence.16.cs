@@ -374,8 +374,9 @@ public partial class pageDefence : UIMgr
         {
             listArea[i].srBuildChk.color = new Color(114f / 255f, 0f, 0f);
         }
-        // Empty areas, the demon lord's room (value 0), shrines and rooms already upgraded cannot be upgraded. The cards are
-        // cleared and the confirm button hidden, but the area is still selected.
+        // Empty areas, the demon lord's room (value 0), shrines and rooms already upgraded cannot
+        // be upgraded. The cards are cleared and the confirm button hidden, but the area is still
+        // selected.
         if (targetRoomData.eRoomID == RoomKey.eNone || targetRoomData.eRoomID == default(RoomKey) || BData.GetRoom(targetRoomData.eRoomID).eRoomType == RoomType.eShrine
             || targetRoomData.bRoomUpgrade)
         {
@@ -661,8 +662,8 @@ public partial class pageDefence : UIMgr
                 });
                 for (int i = 0; i < listRoomKey.Count; ++i)
                 {
-                    // Empty keys, the demon lord's room (value 0) and shrines are skipped here, after sorting, so they never get a
-                    // list item.
+                    // Empty keys, the demon lord's room (value 0) and shrines are skipped here, after
+                    // sorting, so they never get a list item.
                     if (listRoomKey[i] == RoomKey.eNone || listRoomKey[i] == default(RoomKey) || BData.GetRoom(listRoomKey[i]).eRoomType == RoomType.eShrine)
                         continue;
 
