@@ -102,7 +102,7 @@ public class StateManager : MonoBehaviour {
 		if (listStates.Count == 0)
 			return false;
 
-		if ((listStates[listStates.Count - 1]) == obj)
+		if (Equals(listStates[listStates.Count - 1], obj))
 			return true;
 
 		return false;
@@ -122,6 +122,8 @@ public class StateManager : MonoBehaviour {
 	{
 		if (listStates.Contains(obj))
 			listStates.Remove(obj);
+		// The setter clamps the point back into the shorter list.
+		nPoint = nPoint;
 	}
 
 	public void AddState(object obj)

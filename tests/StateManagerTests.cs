@@ -31,5 +31,10 @@ public class StateManagerTests
         Assert.Equal("a", sm.backState);
         Assert.Equal("e", sm.backState);
         Assert.False(sm.IsLast(sm.nowState));
+
+        sm.SetState("c");
+        sm.RemoveState("c");                   // the current and last: the point moves onto the new last
+        Assert.Equal("b", sm.nowState);
+        Assert.True(sm.IsLast(sm.nowState));
     }
 }
