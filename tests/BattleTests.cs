@@ -82,6 +82,14 @@ public class BattleTests
         Assert.True(hero.transform.position.x > page.MWRoom.transform.position.x);
         Assert.Equal(hero.fFixMaxHP - 1, hero.fCurrentHP, 3);
 
+        // Bio Weapons II and IV, once read, each take their share off a hero's attack.
+        float fAtk = hero.fFixAtk;
+        GC.AddBook(BookKey.eChemiBioWeapon2, BData.GetBook(BookKey.eChemiBioWeapon2).nReadCnt);
+        GC.AddBook(BookKey.eChemiBioWeapon4, BData.GetBook(BookKey.eChemiBioWeapon4).nReadCnt);
+        page.RefreshTopBar();
+        hero.RefreshStat();
+        Assert.Equal(fAtk * (1f - GC.GetBookReadValue(BookKey.eChemiBioWeapon2) - GC.GetBookReadValue(BookKey.eChemiBioWeapon4)), hero.fFixAtk, 3);
+
         var listShown = FightWithWhip(game);
         game.Wait(1f);
         Assert.Contains(listShown, l => l.StartsWith("pageDefence/listBattleText") && l.Contains("/txtText \""));
