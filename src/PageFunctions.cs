@@ -24,11 +24,11 @@ public class TopRelicElt : MonoBehaviour
         {
             return this.bClickFlag;
         }
-        // Any running scale animation is stopped first; a new one starts only when the state
-        // really changes, so setting the same value twice leaves the scale as it is.
+        // A running scale animation is stopped only when the state really changes and a new one
+        // starts, so setting the same value twice lets the running one finish.
         set
         {
-            if(cr != null)
+            if(cr != null && value != this.bClickFlag)
             {
                 StopCoroutine(cr);
             }
@@ -47,11 +47,14 @@ public class TopRelicElt : MonoBehaviour
         {
             goCount.SetActive(true);
             textCount.text = GC.GetRelicCount(eID).ToString();
-            // A repeatable relic the player owns none of is grayed; this branch never resets the
-            // color to white.
+            // A repeatable relic the player owns none of is grayed.
             if (GC.GetRelicCount(eID) == 0)
             {
                 imgRelic.color = Color.gray;
+            }
+            else
+            {
+                imgRelic.color = Color.white;
             }
         }
         else
@@ -171,6 +174,7 @@ public class TutorialControl : MonoBehaviour
     /// </summary>
     public void ShowTutorial(TutorialKinds tutorialKind)
     {
+        nowTutorialKind = tutorialKind;
         goTutorial.SetActive(true);
         goTutoBackButton.SetActive(false);
         goTutoNextButton.SetActive(false);

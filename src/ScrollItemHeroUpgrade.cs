@@ -116,6 +116,7 @@ public class ScrollItemHeroUpgrade : FontMgr
         else if (data.eInvokeType == BuffInvoke.eMonsterDebuff)   // 디버프
         {
             imgRightArrow.gameObject.SetActive(true);
+            imgLeftArrow.gameObject.SetActive(true);
 
             imgRightArrow.sprite = ResourceMgr.GetEtcSprite("DebuffArrow");
             imgLeftArrow.sprite = ResourceMgr.GetEtcSprite("DebuffArrow");

@@ -28,7 +28,7 @@ public class ScrollItemMiniMap : MonoBehaviour
         // Empty stops are drawn fully transparent and cannot be tapped.
         if (eKey == TaskKey.eNone || eKey == 0)
         {
-            imgThumb.color = new Color(0f, 0f, 0f, 0f);
+            imgThumb.color = new Color(1f, 1f, 1f, 0f);
             btn.interactable = false;
         }
         else

@@ -231,7 +231,7 @@ public class TooltipScroll : MonoBehaviour
                                 TooltipScrollItem item2 = GetTooltipItem();
                                 item2.InitTooltipItem(listPowerData[j].strName, 
                                     GC.GetPowerDesc(listPowerData[j].eID,
-                                    pageDefence.obj != null ? pageDefence.obj.MWUnit.fFixAtk : GC.statMW.fCalcAtk));
+                                    pageDefence.obj != null && pageDefence.obj.MWUnit != null ? pageDefence.obj.MWUnit.fFixAtk : GC.statMW.fCalcAtk));
                                 listViewPower.Add(listPowerData[j].eID);
                             }
                         }
@@ -342,7 +342,7 @@ public class TooltipScroll : MonoBehaviour
                     TooltipScrollItem item2 = GetTooltipItem();
                     item2.InitTooltipItem(listPowerData[i].strName,
                         GC.GetPowerDesc(listPowerData[i].eID,
-                        pageDefence.obj.MWUnit != null ? pageDefence.obj.MWUnit.fFixAtk : GC.statMW.fCalcAtk));
+                        pageDefence.obj != null && pageDefence.obj.MWUnit != null ? pageDefence.obj.MWUnit.fFixAtk : GC.statMW.fCalcAtk));
                     listViewPower.Add(listPowerData[i].eID);
                 }
             }

@@ -1,8 +1,9 @@
 namespace CC
 {
     /// <summary>
-    /// The tutorials. The battle mode's comes first: TutorialControl never sets its kind, so its
-    /// tutorial button shows this one, the tutorial of the page it is placed on.
+    /// The tutorials. The battle mode's comes first: a TutorialControl that has shown none yet
+    /// (its tutorial was seen in an earlier session) shows this one from its tutorial button, the
+    /// tutorial of the page it is placed on.
     /// </summary>
     public enum TutorialKinds
     {
