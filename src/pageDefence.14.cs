@@ -23,10 +23,10 @@ public partial class pageDefence : UIMgr {
 
         // Cost is checked before any effect runs, but mana is only taken after the switch, so
         // every branch that returns early leaves mana, sound and button highlight untouched.
-        if (GC.GetPowerCost(d.eID) > GC.fMana && AlertBox != null) {
+        if (GC.GetPowerCost(d.eID) > GC.fMana) {
             // When mana is short the alert is still shown if descriptions are on; the last
             // argument (false here, true below) separates a failed cast from a successful one.
-            if (GC.option.bShowPowerDesc) {
+            if (GC.option.bShowPowerDesc && AlertBox != null) {
                 AlertBox.InitAlert("<color='orange'>" + BData.GetStrings("UI0124") + " : " + d.strName + "</color>", GC.GetPowerDesc(d.eID, MWUnit.fFixAtk), false);
             }
             return;

@@ -274,7 +274,7 @@ public partial class pageDefence : UIMgr
         if( GC.CheckRelic( RelicKey.ePoisonWithBurnDmg ) && eBuff.Equals( BuffKey.ePoison ) )
             nStack += Mathf.RoundToInt( GC.GetRelicValue01( RelicKey.ePoisonWithBurnDmg ) * unit.GetBuffStack( BuffKey.eBurn ) );
 
-        if( GC.CheckRelic( RelicKey.eCorpsebombWithBurn ) && eBuff.Equals( BuffKey.eBurn ) )
+        if( GC.CheckRelic( RelicKey.eCorpsebombWithBurn ) && eBuff.Equals( BuffKey.eCorpsebomb ) )
             nStack += Mathf.RoundToInt( GC.GetRelicValue01( RelicKey.eCorpsebombWithBurn ) * unit.GetBuffStack( BuffKey.eBurn ) );
 
         if( GC.CheckRelic( RelicKey.eDoubleVamp ) && eBuff.Equals( BuffKey.eVamp ) )
@@ -314,9 +314,8 @@ public partial class pageDefence : UIMgr
 		    break;
 
 		case BuffKey.ePoison : 
-			// Poison damage uses the raw poison stack, not the relic-boosted nStack, so the burn
-			// bonus added above affects only the stack count and never this damage.
-			unit.SetDamage( unit.CalcTakeDamage( unit.GetBuffStack(BuffKey.ePoison), SkillKey.eNone ) * (float)GC.fPoisonDmgInc, false );
+			// Poison damage uses nStack, so it includes the burn bonus added above.
+			unit.SetDamage( unit.CalcTakeDamage( nStack, SkillKey.eNone ) * (float)GC.fPoisonDmgInc, false );
 		    break ;
 
 		case BuffKey.eCorpsebomb :
@@ -483,9 +482,9 @@ public partial class pageDefence : UIMgr
                     pTarget = unit;
                 }
 
-                // Cerberos sets this counter only once it meets a burning target and never resets
-                // it, so every later target in the same call also takes the extra hits.
+                // Cerberos bites a burning target the extra times; every other target once.
                 if( eSkill.Equals( SkillKey.eCerberos ) && pTarget.CheckBuff( BuffKey.eBurn ) ) nReapet_AddOnBURN = Mathf.RoundToInt( scData.fValue01 );
+                else nReapet_AddOnBURN = 1;
                 if( !string.IsNullOrEmpty( scData.strEffect ) && GC.option.bShowEffect ) ParticleMgr.Play( scData.strEffect, pTarget.transform.position );
                 
 

@@ -353,6 +353,42 @@ public class BattleTests
     }
 
     [Fact]
+    public void BurnFeedsPoisonAndCorpseBombWithTheirRelicsAndCerberosBitesOnlyBurningTargetsMore()
+    {
+        var game = Dungeon(2);
+        Unit mw = page.MWUnit, goblin = Goblins[0], other = Goblins[1];
+
+        // Toxic Smoke: a poison tick deals half the burn stack more.
+        GC.AddRelic(RelicKey.ePoisonWithBurnDmg);
+        other.AddBuff(BuffKey.ePoison, 4);
+        other.AddBuff(BuffKey.eBurn, 6);
+        long nBurn = other.GetBuffStack(BuffKey.eBurn), nExtra = Mathf.RoundToInt(0.5f * nBurn);
+        float fHP = other.fCurrentHP;
+        other.CheckPreActionBuff();
+        Assert.Equal(fHP - other.CalcTakeDamage(4 + nExtra) * GC.fPoisonDmgInc, other.fCurrentHP, 3);
+
+        // Funeral Pyre: a corpse bomb that Death Grip sets off deals half the burn stack more to
+        // its side of the room.
+        GC.AddRelic(RelicKey.eCorpsebombWithBurn);
+        goblin.AddSkill(SkillKey.eEqDeathGrip);
+        goblin.AddBuff(BuffKey.eCharm, 1);
+        other.AddBuff(BuffKey.eTaunt, 1);
+        other.AddBuff(BuffKey.eCorpsebomb, 5);
+        fHP = mw.fCurrentHP;
+        page.OnSkillAttack(goblin, SkillKey.eAttack);
+        Assert.Equal(fHP - mw.CalcTakeDamage(5 + nExtra), mw.fCurrentHP, 3);
+
+        // Cerberos bites each of three targets, a burning one three times.
+        other.RemoveBuffByType(BuffKey.eTaunt);
+        foreach (Unit u in new[] { mw, goblin, other })
+            u.AddBuff(BuffKey.eEvade, 20);
+        for (int i = 0; i < 4; i++)
+            page.OnSkillAttack(goblin, SkillKey.eCerberos);
+        Assert.Equal(new long[] { 16, 16, 8 }, new[] { mw, goblin, other }.Select(u => u.GetBuffStack(BuffKey.eEvade)));
+        game.NoError();
+    }
+
+    [Fact]
     public void CharmTurnsAUnitsAttacksOnItsOwnSideConfuseHalfTheTimeAndTauntDrawsThem()
     {
         var game = Dungeon(2);
