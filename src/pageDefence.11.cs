@@ -735,8 +735,7 @@ public partial class pageDefence : UIMgr
             listSeleCngItem[i].SetChange(key);
         }
         GC.AddInt(ValueKey.eChangeUnitSkill, listSeleCngItem.Count);
-        // Charges the GetChangeUnitSkillPrice(0) amount, while the affordability check above used
-        // the selected count.
+        // The count just added makes GetChangeUnitSkillPrice(0) the price shown and checked above.
         GC.nGold -= GC.GetChangeUnitSkillPrice(0);
         textChangeUnitSkillPrice.text = "0";
         goSkillCng.SetActive(false);

@@ -107,7 +107,7 @@ public partial class pageDefence : UIMgr
         }
         else
         {
-            imgToggleAutoAtk.color = new Color(87f / 255f, 57f / 225f, 164f / 225f);
+            imgToggleAutoAtk.color = new Color(87f / 255f, 57f / 255f, 164f / 255f);
             trToggleAutoAtk.localPosition = new Vector3(0, 0, 0);
             // When turned on, the last power used is restored. If there is none, the currently
             // selected power is used.
@@ -191,10 +191,10 @@ public partial class pageDefence : UIMgr
     public void SaveExchangeRoom()
     {
         goSaveExchangeRoom.SetActive(false);
-        // Dictionary.Add throws on a duplicate key, so the same room must not be saved twice, and
-        // SelectExchangeRoom must have set dataTempSelectExchnRoom first. A copy is stored, so
-        // later edits to the player's room data do not change the pending swap.
-        dictSelectRoomExchange.Add(dataTempSelectExchnRoom.uID, dataTempSelectExchnRoom.copy);
+        // A room saved again keeps its one place in the pick. SelectExchangeRoom must have set
+        // dataTempSelectExchnRoom first. A copy is stored, so later edits to the player's room
+        // data do not change the pending swap.
+        dictSelectRoomExchange[dataTempSelectExchnRoom.uID] = dataTempSelectExchnRoom.copy;
         dataTempSelectExchnRoom = null;
         itemLeftCard.gameObject.SetActive(false);
         RefreshRoomExchange();

@@ -641,6 +641,8 @@ public partial class pageDefence : UIMgr
 
         float fTime = 0f;
         float fRate = 0f;
+        // The effect copies, destroyed once the last has faded.
+        List<GameObject> listEffect = new List<GameObject>();
 
         while(true)
         {
@@ -671,6 +673,7 @@ public partial class pageDefence : UIMgr
                     img.color = new Color(1f, 1f, 1f, img.color.a);
                     Go.transform.localScale = Vector3.one;
 
+                    listEffect.Add(Go);
                     StartCoroutine(DisappearCardAnimaion(rt));
                 }
             }
@@ -689,6 +692,10 @@ public partial class pageDefence : UIMgr
             yield return null;
         }
 
+        // A copy fades in 1/0.7 s, so the last is gone 1.5 s after the loop.
+        yield return new WaitForSecondsRealtime(1.5f);
+        for (int i = 0; i < listEffect.Count; i++)
+            Destroy(listEffect[i]);
 
         yield break;
     }
@@ -980,12 +987,11 @@ public partial class pageDefence : UIMgr
         }
 
         /// <summary>
-        /// The hash is the base reference hash, so it does not follow the uID equality. Hash-based
-        /// sets and keys will treat equal items as different.
+        /// The hash is the uID's, so it follows the uID equality.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return this.data.uID.GetHashCode();
         }
 
         public override string ToString()

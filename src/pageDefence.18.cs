@@ -27,7 +27,7 @@ public partial class pageDefence : UIMgr
             rtPowerPanel.anchoredPosition = new Vector2(640, 40);
             rtManaPanel.anchoredPosition = new Vector2(-640, 40);
             // Gives the off-screen positions a quarter second to show before the slide starts.
-            yield return new WaitForSeconds(0.25f);
+            yield return new WaitForSecondsRealtime(0.25f);
         }
         else
             rtManaPanel.anchoredPosition = rtPowerPanel.anchoredPosition = new Vector2(0, 40);

@@ -330,6 +330,9 @@ public class DungeonTests
         Tap(2);
         Assert.Equal("Battle Room+", page.itemLeftCard.textName.text);
         page.SaveExchangeRoom();
+        Tap(2);                                                 // picked again: still one pick
+        page.SaveExchangeRoom();
+        Assert.Single(page.dictSelectRoomExchange);
         Tap(4);
         page.SaveExchangeRoom();
         page.RemoveExchangeRoom(page.listSelectedRoomExchangeItem.First(i => i.data != null && i.data.uID == 4));

@@ -390,6 +390,13 @@ public class EventStoreTests
         Assert.Null(GC.GetPlayerMonster(m2));
         Assert.Equal((short)1001, GC.dataTempEquipment.sID);
         Assert.Equal(UIActionType.eCompareAndList, GC.eDungeonUIType);
+        // The change shows fading card copies, gone from the scene once they have faded.
+        Transform trAnim = page.goChangeCardAnim.transform;
+        int Copies() => trAnim.parent.Cast<Transform>().Count(t => t != trAnim && t.name.StartsWith(trAnim.name));
+        game.Wait(0.5f);
+        Assert.NotEqual(0, Copies());
+        game.Wait(3f);
+        Assert.Equal(0, Copies());
 
         page.ReturnToDungeonCardSelector();
         page.listDarkDealerActionCard[1].OnClick();
